@@ -177,10 +177,10 @@ namespace DiskMate
         {
             int[] cnt = new int[3]; long[] sum = new long[3];
             foreach (CleanItem it in all) { if (it.Risk >= 0 && it.Risk <= 2) { cnt[it.Risk]++; sum[it.Risk] += it.Size; } }
-            cardTotal.Value = Theme.Fmt(TotalSize()); cardTotal.Sub = all.Count + " 个清理项";
-            cardLow.Value = Theme.Fmt(sum[0]); cardLow.Sub = cnt[0] + " 项";
-            cardMid.Value = Theme.Fmt(sum[1]); cardMid.Sub = cnt[1] + " 项";
-            cardHigh.Value = Theme.Fmt(sum[2]); cardHigh.Sub = cnt[2] + " 项";
+            cardTotal.Value = Theme.Fmt(TotalSize()); cardTotal.Sub = I18n.F("stat.items", all.Count);
+            cardLow.Value = Theme.Fmt(sum[0]); cardLow.Sub = I18n.F("stat.count", cnt[0]);
+            cardMid.Value = Theme.Fmt(sum[1]); cardMid.Sub = I18n.F("stat.count", cnt[1]);
+            cardHigh.Value = Theme.Fmt(sum[2]); cardHigh.Sub = I18n.F("stat.count", cnt[2]);
             cardTotal.Invalidate(); cardLow.Invalidate(); cardMid.Invalidate(); cardHigh.Invalidate();
         }
 

@@ -401,6 +401,7 @@ namespace DiskMate
             btnBigScan.Text = I18n.T("big.scanning");
             btnBigScan.Invalidate();
             lblBigHint.Text = I18n.T("big.scanning");
+            lblBigHint.Tag = null;
             long threshold = BigThresholds[Math.Max(0, segThreshold.Selected)];
 
             Task.Factory.StartNew(delegate

@@ -471,6 +471,7 @@ namespace DiskMate
             cacheKind = script == CacheDataScript ? "data" : "lag";
             btnCacheData.Enabled = false; btnCacheLag.Enabled = false;
             txtCacheOut.Clear();
+            lblCacheState.Tag = null;
             lblCacheState.Text = I18n.F("cache.running", title);
             OutLine("> " + title + "  " + DateTime.Now.ToString("HH:mm:ss"), Theme.PrimaryDark);
 
@@ -488,11 +489,14 @@ namespace DiskMate
 
             cacheProc = new Process();
             cacheProc.StartInfo = si;
-            cacheProc.OutputDataReceived += (sender, e) => AppendCacheLine(e.Data);
-            cacheProc.ErrorDataReceived += (sender, e) => AppendCacheLine(e.Data);
+            int ends = 0;
+            EventHandler exited = null;
+            cacheProc.OutputDataReceived += (sender, e) => { if (e.Data != null) AppendCacheLine(e.Data); else exited(null, null); };
+            cacheProc.ErrorDataReceived += (sender, e) => { if (e.Data != null) AppendCacheLine(e.Data); else exited(null, null); };
             cacheProc.EnableRaisingEvents = true;
-            cacheProc.Exited += (a, b) =>
+            cacheProc.Exited += exited = (a, b) =>
             {
+                if (System.Threading.Interlocked.Increment(ref ends) < 3) return;
                 int code = -1;
                 try { code = cacheProc.ExitCode; } catch { }
                 AppendCacheLine("");
@@ -500,7 +504,7 @@ namespace DiskMate
                 FinishCacheRun(I18n.F("cache.doneShort", title, code));
                 if (code == 1) ShowCacheDoneBox(cacheKind);
             };
-            cacheProc.Start();
+            try { cacheProc.Start(); } catch (Exception ex) { txtCacheOut.AppendText("脚本启动失败：" + ex.Message + "\r\n"); FinishCacheRun(I18n.T("cache.failed")); return; }
             cacheProc.BeginOutputReadLine();
             cacheProc.BeginErrorReadLine();
         }

@@ -117,7 +117,7 @@ namespace DiskMate
         {
             if (startScroll == null) return;
             int w = Math.Max(Theme.P(200), startScroll.ClientSize.Width - Theme.P(26));
-            int y = 0;
+            int y = startScroll.AutoScrollPosition.Y;
             foreach (PcOptRow r in startRows) { r.SetBounds(0, y, w, Theme.P(60)); y += Theme.P(68); }
         }
 
@@ -170,7 +170,6 @@ namespace DiskMate
                 return;
             }
             int done = 0;
-            StringBuilder log = new StringBuilder();
             foreach (StartItem it in list)
             {
                 try
@@ -182,8 +181,8 @@ namespace DiskMate
                         string moved = Path.Combine(StartBackupDir, "files", DateTime.Now.ToString("HHmmssfff") + "_" + Path.GetFileName(it.FilePath));
                         string folder = Path.GetDirectoryName(it.FilePath);
                         string fileName = Path.GetFileName(it.FilePath);
+                        File.AppendAllText(StartBackupFile, "F|-|-|" + folder + "|" + fileName + "|" + it.Source + "|" + it.Command + "|" + moved + Environment.NewLine, Encoding.UTF8);
                         File.Move(it.FilePath, moved);
-                        log.AppendLine("F|-|-|" + folder + "|" + fileName + "|" + it.Source + "|" + it.Command + "|" + moved);
                         done++;
                     }
                     else
@@ -194,8 +193,9 @@ namespace DiskMate
                         using (RegistryKey key = baseKey.OpenSubKey(it.KeyPath, true))
                         {
                             if (key == null) continue;
+                            Directory.CreateDirectory(StartBackupDir);
+                            File.AppendAllText(StartBackupFile, StartBackupLine(it.Hklm ? "HKLM" : "HKCU", it, "") + Environment.NewLine, Encoding.UTF8);
                             key.DeleteValue(it.Name, false);
-                            log.AppendLine(StartBackupLine(it.Hklm ? "HKLM" : "HKCU", it, ""));
                             done++;
                         }
                     }
@@ -205,15 +205,7 @@ namespace DiskMate
                     Log(it.Name + " 关闭失败：" + ex.Message);
                 }
             }
-            if (log.Length > 0)
-            {
-                try
-                {
-                    Directory.CreateDirectory(StartBackupDir);
-                    File.AppendAllText(StartBackupFile, log.ToString(), Encoding.UTF8);
-                }
-                catch { }
-            }
+            StartPruneBackups();
             StartScanDone();
             StartShowStatus("已关闭 " + done + " 项启动项，备份已完成，可随时恢复", Theme.RiskColor(0));
         }
@@ -258,7 +250,7 @@ namespace DiskMate
                             if (key != null) key.SetValue(it.Name, it.Command, RegistryValueKind.String);
                         }
                     }
-                    restored.Add(it.Name);
+                    restored.Add(it.IsFolder ? "F|" + it.FilePath : (it.Hklm ? "HKLM" : "HKCU") + (it.Wow64 ? "|32" : "|64") + "|" + it.Name);
                     done++;
                 }
                 catch (Exception ex)
@@ -283,7 +275,7 @@ namespace DiskMate
                     string[] t = raw.Split('|');
                     bool drop = false;
                     if (t.Length >= 8)
-                        foreach (string n in names) if (t[4] == n) { drop = true; break; }
+                        foreach (string n in names) if (string.Equals(t[0] == "F" ? "F|" + t[7] : t[1] + "|" + t[2] + "|" + t[4], n, StringComparison.OrdinalIgnoreCase)) { drop = true; break; }
                     if (!drop) keep.Add(raw);
                 }
                 File.WriteAllLines(StartBackupFile, keep.ToArray(), Encoding.UTF8);

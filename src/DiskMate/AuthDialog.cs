@@ -332,7 +332,7 @@ namespace DiskMate
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
             Rectangle side = new Rectangle(0, 0, Theme.P(SideW), Height);
-            int r = Theme.P(Radius);
+            int r = Radius;
             using (GraphicsPath p = SidePath(side, r))
             {
                 Region old = g.Clip;

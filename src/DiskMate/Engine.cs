@@ -299,6 +299,7 @@ namespace DiskMate
                 // 两路输出都要读：只读一路会让子进程在另一路写满管道时直接卡死。
                 var so = new StringBuilder();
                 var se = new StringBuilder();
+                int code;
                 using (var p = new Process())
                 {
                     p.StartInfo = psi;
@@ -308,6 +309,7 @@ namespace DiskMate
                     p.BeginOutputReadLine();
                     p.BeginErrorReadLine();
                     if (!p.WaitForExit(timeoutMs)) { try { p.Kill(); } catch { } if (sink != null) sink.AppendLine("! 超时"); return -1; }
+                    code = p.ExitCode;
                 }
                 if (sink != null)
                 {
@@ -317,7 +319,7 @@ namespace DiskMate
                     if (so2.Length > 0) sink.AppendLine(so2);
                     if (se2.Length > 0) sink.AppendLine(se2);
                 }
-                return 0;
+                return code;
             }
             catch (Exception ex) { if (sink != null) sink.AppendLine("! " + ex.Message); return -2; }
         }

@@ -41,7 +41,7 @@ namespace DiskMate
             return dash > 0 ? code.Substring(0, dash).ToUpperInvariant() : code.ToUpperInvariant();
         }
 
-        static string SettingsPath
+        internal static string SettingsPath
         {
             get
             {
@@ -49,7 +49,7 @@ namespace DiskMate
             }
         }
 
-        static string FallbackSettingsPath
+        internal static string FallbackSettingsPath
         {
             get
             {
@@ -339,6 +339,9 @@ info.v.arch32|32 位
 
 nav.cache|缓存清理
 nav.start|启动管理
+nav.act|系统激活
+page.act.sub|先扫描本机信息，再检测授权状态；确认后才允许激活
+page.start.sub|管理开机自启动项：勾选后一键关闭或恢复，也可以自定义添加一条
 page.cache.sub|一键执行数据清理与卡顿清理脚本，每一行输出都会实时显示在下方
 cache.btn.data|数据清理
 cache.btn.lag|卡顿清理
@@ -620,6 +623,9 @@ info.v.arch32|32 位元
 
 nav.cache|快取清理
 nav.start|啟動管理
+nav.act|系統啟用
+page.act.sub|先掃描本機資訊，再檢測授權狀態；確認後才允許啟用
+page.start.sub|管理開機自啟動項：勾選後一鍵關閉或恢復，也可以自訂新增一條
 page.cache.sub|一鍵執行資料清理與卡頓清理腳本，每一行輸出都會即時顯示在下方
 cache.btn.data|資料清理
 cache.btn.lag|卡頓清理
@@ -901,6 +907,9 @@ info.v.arch32|32-bit
 
 nav.cache|Cache Cleanup
 nav.start|Startup
+nav.act|Activation
+page.act.sub|Scan the machine, check licence status, then activate
+page.start.sub|Manage startup items: tick to disable, restore, or add your own
 page.cache.sub|Run the data-cleanup and lag-cleanup scripts; every output line is printed below in real time
 cache.btn.data|Data Cleanup
 cache.btn.lag|Lag Cleanup
@@ -1135,11 +1144,11 @@ cache.msg.lag|Lag cleanup has finished
             var dict = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (var raw in blob.Replace("\r", "").Split('\n'))
             {
-                string line = raw.Trim();
+                string line = raw.TrimStart();
                 if (line.Length == 0 || line[0] == '#') continue;
                 int bar = line.IndexOf('|');
                 if (bar <= 0) continue;
-                dict[line.Substring(0, bar).Trim()] = line.Substring(bar + 1).Trim();
+                dict[line.Substring(0, bar).Trim()] = line.Substring(bar + 1);
             }
             data[code] = dict;
         }
@@ -1249,12 +1258,12 @@ cache.msg.lag|Lag cleanup has finished
             }
             foreach (var raw in blob.Replace("\r", "").Split('\n'))
             {
-                string line = raw.Trim();
+                string line = raw.TrimStart();
                 if (line.Length == 0 || line[0] == '#') continue;
                 if (line.StartsWith("//")) continue;
                 int bar = line.IndexOf('|');
                 if (bar <= 0) continue;
-                dict[line.Substring(0, bar).Trim()] = line.Substring(bar + 1).Trim();
+                dict[line.Substring(0, bar).Trim()] = line.Substring(bar + 1);
             }
         }
 
@@ -1403,14 +1412,14 @@ cache.msg.lag|Lag cleanup has finished
         {
             MergeBlob("zh-CN", "exit.title|关闭 SYLAREX\nexit.sub|选择接下来要做什么，随时可以改主意\nexit.min|缩小\nexit.minSub|最小化到托盘\nexit.minSub2|后台继续运行\nexit.quit|退出\nexit.quitSub|结束所有任务\nexit.quitSub2|关闭并退出进程\nexit.tip|点右上角 × 或按 Esc 可取消 · 缩小后双击托盘图标还原");
             MergeBlob("zh-TW", "exit.title|關閉 SYLAREX\nexit.sub|選擇接下來要做什麼，隨時可以改變主意\nexit.min|縮小\nexit.minSub|最小化到系統匣\nexit.minSub2|背景繼續執行\nexit.quit|結束\nexit.quitSub|停止所有工作\nexit.quitSub2|關閉並結束程式\nexit.tip|縮小後可雙擊系統匣圖示還原");
-            MergeBlob("en-US", "exit.title|Close TZ Net Manager\nexit.sub|Choose what happens next, you can change your mind\nexit.min|Minimize\nexit.minSub|Hide to tray\nexit.minSub2|Keep running\nexit.quit|Quit\nexit.quitSub|Stop all tasks\nexit.quitSub2|Close and exit\nexit.tip|Double-click the tray icon to restore the window");
-            MergeBlob("ja-JP", "exit.title|TZ网维系统を閉じますか\nexit.sub|次の動作を選んでください。あとで変更できます\nexit.min|最小化\nexit.minSub|トレイに格納\nexit.minSub2|バックグラウンドで継続\nexit.quit|終了\nexit.quitSub|すべての作業を停止\nexit.quitSub2|終了してアプリを閉じる\nexit.tip|最小化後はトレイアイコンのダブルクリックで復元できます");
+            MergeBlob("en-US", "exit.title|Close SYLAREX\nexit.sub|Choose what happens next, you can change your mind\nexit.min|Minimize\nexit.minSub|Hide to tray\nexit.minSub2|Keep running\nexit.quit|Quit\nexit.quitSub|Stop all tasks\nexit.quitSub2|Close and exit\nexit.tip|Double-click the tray icon to restore the window");
+            MergeBlob("ja-JP", "exit.title|SYLAREXを閉じますか\nexit.sub|次の動作を選んでください。あとで変更できます\nexit.min|最小化\nexit.minSub|トレイに格納\nexit.minSub2|バックグラウンドで継続\nexit.quit|終了\nexit.quitSub|すべての作業を停止\nexit.quitSub2|終了してアプリを閉じる\nexit.tip|最小化後はトレイアイコンのダブルクリックで復元できます");
             MergeBlob("ko-KR", "exit.title|SYLAREX 닫기\nexit.sub|다음 동작을 선택하세요. 언제든 바꿀 수 있습니다\nexit.min|최소화\nexit.minSub|트레이로 숨기기\nexit.minSub2|백그라운드로 실행\nexit.quit|종료\nexit.quitSub|모든 작업 중지\nexit.quitSub2|종료하고 앱 닫기\nexit.tip|최소화 후 트레이 아이콘을 두 번 클릭하면 복원됩니다");
-            MergeBlob("de-DE", "exit.title|TZ Net Manager schließen\nexit.sub|Wählen Sie, was als Nächstes passiert\nexit.min|Minimieren\nexit.minSub|In den Infobereich\nexit.minSub2|Läuft weiter\nexit.quit|Beenden\nexit.quitSub|Alle Aufgaben stoppen\nexit.quitSub2|Beenden und schließen\nexit.tip|Nach dem Minimieren per Doppelklick auf das Symbol wiederherstellen");
-            MergeBlob("fr-FR", "exit.title|Fermer TZ Net Manager\nexit.sub|Choisissez la suite, vous pouvez changer d avis\nexit.min|Réduire\nexit.minSub|Masquer dans la zone\nexit.minSub2|Continue en arrière-plan\nexit.quit|Quitter\nexit.quitSub|Arrêter toutes les tâches\nexit.quitSub2|Quitter et fermer\nexit.tip|Double-cliquez sur l icône pour restaurer la fenêtre");
-            MergeBlob("es-ES", "exit.title|Cerrar TZ Net Manager\nexit.sub|Elige qué hacer ahora, puedes cambiar de idea\nexit.min|Minimizar\nexit.minSub|Ocultar en la bandeja\nexit.minSub2|Sigue en segundo plano\nexit.quit|Salir\nexit.quitSub|Detener todas las tareas\nexit.quitSub2|Salir y cerrar\nexit.tip|Haz doble clic en el icono de la bandeja para restaurar");
-            MergeBlob("pt-BR", "exit.title|Fechar TZ Net Manager\nexit.sub|Escolha o que fazer agora, dá para mudar de ideia\nexit.min|Minimizar\nexit.minSub|Ocultar na bandeja\nexit.minSub2|Segue em segundo plano\nexit.quit|Sair\nexit.quitSub|Parar todas as tarefas\nexit.quitSub2|Sair e fechar\nexit.tip|Clique duas vezes no ícone da bandeja para restaurar");
-            MergeBlob("ru-RU", "exit.title|Закрыть TZ Net Manager\nexit.sub|Выберите действие, решение можно изменить\nexit.min|Свернуть\nexit.minSub|Скрыть в трей\nexit.minSub2|Работает в фоне\nexit.quit|Выйти\nexit.quitSub|Остановить все задачи\nexit.quitSub2|Выйти и закрыть\nexit.tip|Двойной щелчок по значку в трее вернёт окно");
+            MergeBlob("de-DE", "exit.title|SYLAREX schließen\nexit.sub|Wählen Sie, was als Nächstes passiert\nexit.min|Minimieren\nexit.minSub|In den Infobereich\nexit.minSub2|Läuft weiter\nexit.quit|Beenden\nexit.quitSub|Alle Aufgaben stoppen\nexit.quitSub2|Beenden und schließen\nexit.tip|Nach dem Minimieren per Doppelklick auf das Symbol wiederherstellen");
+            MergeBlob("fr-FR", "exit.title|Fermer SYLAREX\nexit.sub|Choisissez la suite, vous pouvez changer d avis\nexit.min|Réduire\nexit.minSub|Masquer dans la zone\nexit.minSub2|Continue en arrière-plan\nexit.quit|Quitter\nexit.quitSub|Arrêter toutes les tâches\nexit.quitSub2|Quitter et fermer\nexit.tip|Double-cliquez sur l icône pour restaurer la fenêtre");
+            MergeBlob("es-ES", "exit.title|Cerrar SYLAREX\nexit.sub|Elige qué hacer ahora, puedes cambiar de idea\nexit.min|Minimizar\nexit.minSub|Ocultar en la bandeja\nexit.minSub2|Sigue en segundo plano\nexit.quit|Salir\nexit.quitSub|Detener todas las tareas\nexit.quitSub2|Salir y cerrar\nexit.tip|Haz doble clic en el icono de la bandeja para restaurar");
+            MergeBlob("pt-BR", "exit.title|Fechar SYLAREX\nexit.sub|Escolha o que fazer agora, dá para mudar de ideia\nexit.min|Minimizar\nexit.minSub|Ocultar na bandeja\nexit.minSub2|Segue em segundo plano\nexit.quit|Sair\nexit.quitSub|Parar todas as tarefas\nexit.quitSub2|Sair e fechar\nexit.tip|Clique duas vezes no ícone da bandeja para restaurar");
+            MergeBlob("ru-RU", "exit.title|Закрыть SYLAREX\nexit.sub|Выберите действие, решение можно изменить\nexit.min|Свернуть\nexit.minSub|Скрыть в трей\nexit.minSub2|Работает в фоне\nexit.quit|Выйти\nexit.quitSub|Остановить все задачи\nexit.quitSub2|Выйти и закрыть\nexit.tip|Двойной щелчок по значку в трее вернёт окно");
         }
 
         static void AddAuth()
@@ -1885,7 +1894,7 @@ auth.err.nouser|На этом ПК нет аккаунта, сначала за�
             MergeBlob("zh-CN",
 @"set.title|软件设置
 set.headerSub|常规 · 备份 · 清理 · 外观
-set.sub|所有改动即时保存 · 配置存放于 %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|所有改动即时保存 · 配置存放于 %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|常规
 set.autostart|开机自动启动
 set.autostart.sub|登录 Windows 后自动运行，静默进入托盘
@@ -1933,7 +1942,7 @@ set.confirm.ok|恢复默认");
             MergeBlob("zh-TW",
 @"set.title|軟體設定
 set.headerSub|一般 · 備份 · 清理 · 外觀
-set.sub|所有變更即時儲存 · 設定存放於 %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|所有變更即時儲存 · 設定存放於 %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|一般
 set.autostart|開機自動啟動
 set.autostart.sub|登入 Windows 後自動執行，靜默進入系統匣
@@ -1981,7 +1990,7 @@ set.confirm.ok|恢復預設");
             MergeBlob("en-US",
 @"set.title|Settings
 set.headerSub|General · Backup · Cleanup · Appearance
-set.sub|Every change is saved instantly · Stored in %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|Every change is saved instantly · Stored in %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|General
 set.autostart|Launch at startup
 set.autostart.sub|Runs after Windows sign-in and goes straight to the tray
@@ -2029,7 +2038,7 @@ set.confirm.ok|Reset");
             MergeBlob("ja-JP",
 @"set.title|設定
 set.headerSub|一般 · バックアップ · クリーニング · 外観
-set.sub|変更はすぐに保存されます · 設定は %LOCALAPPDATA%\TZ网维系统\settings.ini に保存
+set.sub|変更はすぐに保存されます · 設定は %LOCALAPPDATA%\SYLAREX\settings.ini に保存
 set.general|一般
 set.autostart|スタートアップに登録
 set.autostart.sub|Windows ログオン後に自動起動し、トレイに常駐します
@@ -2077,7 +2086,7 @@ set.confirm.ok|初期化");
             MergeBlob("ko-KR",
 @"set.title|설정
 set.headerSub|일반 · 백업 · 정리 · 모양
-set.sub|모든 변경은 즉시 저장됩니다 · 설정 위치 %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|모든 변경은 즉시 저장됩니다 · 설정 위치 %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|일반
 set.autostart|시작 시 자동 실행
 set.autostart.sub|Windows 로그인 후 자동 실행되어 트레이로 들어갑니다
@@ -2125,7 +2134,7 @@ set.confirm.ok|초기화");
             MergeBlob("de-DE",
 @"set.title|Einstellungen
 set.headerSub|Allgemein · Sicherung · Bereinigung · Darstellung
-set.sub|Alle Änderungen werden sofort gespeichert · Ablage in %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|Alle Änderungen werden sofort gespeichert · Ablage in %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|Allgemein
 set.autostart|Beim Start ausführen
 set.autostart.sub|Startet nach der Windows-Anmeldung und geht direkt ins Infobereich
@@ -2173,7 +2182,7 @@ set.confirm.ok|Zurücksetzen");
             MergeBlob("fr-FR",
 @"set.title|Paramètres
 set.headerSub|Général · Sauvegarde · Nettoyage · Apparence
-set.sub|Chaque changement est enregistré aussitôt · Fichier %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|Chaque changement est enregistré aussitôt · Fichier %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|Général
 set.autostart|Lancer au démarrage
 set.autostart.sub|Se lance après l ouverture de session et reste dans la zone de notification
@@ -2221,7 +2230,7 @@ set.confirm.ok|Réinitialiser");
             MergeBlob("es-ES",
 @"set.title|Configuración
 set.headerSub|General · Copia · Limpieza · Apariencia
-set.sub|Cada cambio se guarda al instante · Archivo %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|Cada cambio se guarda al instante · Archivo %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|General
 set.autostart|Iniciar con Windows
 set.autostart.sub|Se ejecuta al iniciar sesión y pasa a la bandeja
@@ -2269,7 +2278,7 @@ set.confirm.ok|Restablecer");
             MergeBlob("pt-BR",
 @"set.title|Configurações
 set.headerSub|Geral · Backup · Limpeza · Aparência
-set.sub|Cada alteração é salva na hora · Arquivo %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|Cada alteração é salva na hora · Arquivo %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|Geral
 set.autostart|Iniciar com o Windows
 set.autostart.sub|Executa após o logon e vai para a bandeja
@@ -2317,7 +2326,7 @@ set.confirm.ok|Restaurar");
             MergeBlob("ru-RU",
 @"set.title|Настройки
 set.headerSub|Общие · Копии · Очистка · Оформление
-set.sub|Изменения сохраняются сразу · Файл %LOCALAPPDATA%\TZ网维系统\settings.ini
+set.sub|Изменения сохраняются сразу · Файл %LOCALAPPDATA%\SYLAREX\settings.ini
 set.general|Общие
 set.autostart|Запускать при старте
 set.autostart.sub|Запускается после входа в Windows и сворачивается в трей

@@ -345,12 +345,12 @@ namespace DiskMate
         void ActRunWorker(ActPick pick)
         {
             ActPost("", ActOutInfo, false);
-            string title = pick.Mode == "seal" ? "正版产品密钥" : "单位 KMS 服务器";
+            string title = pick.Mode == "key" ? "正版产品密钥" : "单位 KMS 服务器";
             ActPost("[激活] 方式：" + title, ActOutGroup, true);
             ActPost("  只调用 Windows 自带的 slmgr，不改动系统文件", ActOutDim, false);
             string slmgr = Path.Combine(Environment.SystemDirectory, "slmgr.vbs");
             bool ok = true;
-            if (pick.Mode == "seal")
+            if (pick.Mode == "key")
             {
                 string key = ActSafeArg(pick.Value);
                 ok = ActExec("cscript.exe", "\"//nologo\" \"" + slmgr + "\" /ipk " + key, "cscript //nologo slmgr.vbs /ipk " + ActMask(key));
@@ -447,10 +447,10 @@ namespace DiskMate
             if (s.IndexOf("成功", StringComparison.Ordinal) >= 0 || s.IndexOf("successfully", StringComparison.OrdinalIgnoreCase) >= 0) { return ActOutOk; }
             if (s.IndexOf("密钥", StringComparison.Ordinal) >= 0 || s.IndexOf("Product Key", StringComparison.OrdinalIgnoreCase) >= 0) { return ActOutKey; }
             if (s.IndexOf("KMS", StringComparison.OrdinalIgnoreCase) >= 0) { return ActOutVal; }
-            if (s.IndexOf("已激活", StringComparison.Ordinal) >= 0 || s.IndexOf("永久", StringComparison.Ordinal) >= 0
-                || s.IndexOf("Licensed", StringComparison.OrdinalIgnoreCase) >= 0) { return ActOutOk; }
             if (s.IndexOf("未激活", StringComparison.Ordinal) >= 0 || s.IndexOf("通知", StringComparison.Ordinal) >= 0
                 || s.IndexOf("Unlicensed", StringComparison.OrdinalIgnoreCase) >= 0) { return ActOutWarn; }
+            if (s.IndexOf("已激活", StringComparison.Ordinal) >= 0 || s.IndexOf("永久", StringComparison.Ordinal) >= 0
+                || s.IndexOf("Licensed", StringComparison.OrdinalIgnoreCase) >= 0) { return ActOutOk; }
             return ActOutInfo;
         }
 
@@ -504,10 +504,14 @@ namespace DiskMate
             }
 
             string license = ActField(dlv, "许可证状态");
+            if (license.Length == 0) { license = ActField(dlv, "License Status"); }
             string desc = ActField(dlv, "描述");
+            if (desc.Length == 0) { desc = ActField(dlv, "Description"); }
             string partial = ActField(dlv, "部分产品密钥");
+            if (partial.Length == 0) { partial = ActField(dlv, "Partial Product Key"); }
             string kms = ActField(dlv, "KMS 计算机名");
             if (string.IsNullOrEmpty(kms)) { kms = ActField(dlv, "KMS 主机"); }
+            if (string.IsNullOrEmpty(kms)) { kms = ActField(dlv, "KMS machine name"); }
             bool activated = ActIsActivated(license, dlv);
             data.Activated = activated;
 
@@ -560,9 +564,9 @@ namespace DiskMate
         static bool ActIsActivated(string status, string all)
         {
             string s = status == null ? "" : status;
-            if (s.IndexOf("已授权", StringComparison.Ordinal) >= 0 || s.IndexOf("Licensed", StringComparison.OrdinalIgnoreCase) >= 0) { return true; }
             if (s.IndexOf("未授权", StringComparison.Ordinal) >= 0 || s.IndexOf("通知", StringComparison.Ordinal) >= 0
                 || s.IndexOf("Unlicensed", StringComparison.OrdinalIgnoreCase) >= 0 || s.IndexOf("Notification", StringComparison.OrdinalIgnoreCase) >= 0) { return false; }
+            if (s.IndexOf("已授权", StringComparison.Ordinal) >= 0 || s.IndexOf("Licensed", StringComparison.OrdinalIgnoreCase) >= 0) { return true; }
             if (!string.IsNullOrEmpty(status)) { return false; }
             string a = all == null ? "" : all;
             if (a.IndexOf("已激活", StringComparison.Ordinal) >= 0 || a.IndexOf("永久激活", StringComparison.Ordinal) >= 0) { return true; }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace DiskMate
@@ -10,7 +11,14 @@ namespace DiskMate
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new MainForm());
+            CloudResp down = CloudGate.FetchMaintenance();
+            if (down != null) { CloudGate.ShowMaintenance(down); return; }
+            var form = new MainForm();
+            form.Shown += (s, e) => new Thread(() => {
+                UpdateInfo info = CloudGate.FetchUpdate();
+                if (info != null) form.Ui(() => form.ApplyCloudUpdate(info));
+            }) { IsBackground = true }.Start();
+            Application.Run(form);
         }
     }
 }

@@ -256,6 +256,7 @@ namespace DiskMate
                 return;
             AppSettings.AutoStart = false;
             AppSettings.TrayOnStart = false;
+            if (AppSettings.BackupDir != AppSettings.DefaultBackupDir) AppSettings.MigrateBackups(AppSettings.BackupDir, AppSettings.DefaultBackupDir);
             AppSettings.BackupDir = AppSettings.DefaultBackupDir;
             AppSettings.BackupKeep = 10;
             AppSettings.LogDays = 30;
@@ -310,7 +311,7 @@ namespace DiskMate
             {
                 string d = AppSettings.BackupDir; // 复用全局「备份与日志」里设的目录
                 if (string.IsNullOrEmpty(d))
-                    d = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SYLAREX", "启动项");
+                    d = AppSettings.DefaultBackupDir;
                 return d;
             }
         }
@@ -485,7 +486,7 @@ namespace DiskMate
             HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             StartReadRun(false, false, "用户启动项（HKCU）", seen);
             StartReadRun(true, false, "系统启动项（HKLM）", seen);
-            StartReadRun(true, true, "系统启动项（32 位）", seen);
+            if (Environment.Is64BitOperatingSystem) StartReadRun(true, true, "系统启动项（32 位）", seen);
             StartReadFolder(Environment.GetFolderPath(Environment.SpecialFolder.Startup), "用户启动文件夹", seen);
             StartReadFolder(Environment.GetFolderPath(Environment.SpecialFolder.CommonStartup), "公共启动文件夹", seen);
             StartReadBackup(seen);

@@ -166,7 +166,7 @@ namespace DiskMate
                 Ui(delegate
                 {
                     lblStatus.Text = I18n.T("update.verifying");
-                    bar.Value = Theme.P(1);
+                    bar.Value = 1.0;
                 });
                 string verr;
                 if (!UpdateService.Verify(file, info, out verr))

@@ -29,7 +29,7 @@ namespace DiskMate {
                     AddDir(l, "yarn", "Yarn 缓存", "开发", new[] { Path.Combine(local, "Yarn", "Cache") }, "重新安装依赖时会自动重建");
                     AddDir(l, "pnpm", "pnpm 缓存", "开发", new[] { Path.Combine(local, "pnpm-store"), Path.Combine(local, "pnpm", "store") }, "重新安装依赖时会自动重建");
                 }),
-                new ScanStep("Python / .NET / Java 缓存", l => {
+                new ScanStep(I18n.T("step.dev"), l => {
                     AddDir(l, "pip", "pip 缓存", "开发", new[] { Path.Combine(local, "pip", "Cache") }, "Python 包缓存");
                     AddDir(l, "nuget", "NuGet 包缓存", "开发", new[] { Path.Combine(profile, ".nuget", "packages") }, ".NET 包缓存");
                     AddDir(l, "gradle", "Gradle 缓存", "开发", new[] { Path.Combine(profile, ".gradle", "caches") }, "Java 构建缓存");
@@ -57,11 +57,11 @@ namespace DiskMate {
                     AddDir(l, "updaters", "更新器残留安装包", "应用", dirs.ToArray(), "各类应用下载的安装包，装完就没用了");
                 }),
 
-                new ScanStep("Chrome 缓存", l => {
+                new ScanStep(I18n.T("step.chrome"), l => {
                     AddDir(l, "chrome", "Chrome 缓存", "浏览器",
                         CollectBrowserCache(Path.Combine(local, "Google", "Chrome", "User Data")), "需先完全退出 Chrome，否则会被占用");
                 }),
-                new ScanStep("Edge 缓存", l => {
+                new ScanStep(I18n.T("step.edge"), l => {
                     AddDir(l, "edge", "Edge 缓存", "浏览器",
                         CollectBrowserCache(Path.Combine(local, "Microsoft", "Edge", "User Data")), "需先完全退出 Edge");
                 }),
@@ -202,7 +202,7 @@ namespace DiskMate {
         readonly List<StartItem> startItems = new List<StartItem>();
 
         public MainForm() {
-            logDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DiskMate", "logs");
+            logDir = AppSettings.LogDir;
             try { Directory.CreateDirectory(logDir); } catch { }
             logFile = Path.Combine(logDir, "diskmate-" + DateTime.Now.ToString("yyyyMMdd") + ".log");
 
@@ -230,6 +230,7 @@ namespace DiskMate {
             BuildStartPage();
             BuildLogPage();
             BuildSettingsPage();
+            Theme.Anim = AppSettings.Animations; ApplyThemeLive(AppSettings.DarkTheme);
             BuildHomePage();
             RefreshDrives();
 

@@ -447,7 +447,7 @@ namespace DiskMate
         private void PaintScrollbar(Graphics g, Rectangle body)
         {
             int content = this.pad * 2 + this.items.Count * (this.rowH + this.gap);
-            int maxScroll = Math.Max(1, content - (body.Height - this.pad));
+            int maxScroll = Math.Max(0, content - body.Height);
             if (maxScroll <= 0)
             {
                 return;
@@ -563,7 +563,7 @@ namespace DiskMate
         {
             base.OnMouseWheel(e);
             int content = this.pad * 2 + this.items.Count * (this.rowH + this.gap);
-            int maxScroll = Math.Max(0, content - (this.bodyRect.Height - this.pad));
+            int maxScroll = Math.Max(0, content - this.bodyRect.Height);
             this.scrollY = Math.Max(0, Math.Min(maxScroll, this.scrollY - Math.Sign(e.Delta) * Theme.P(48)));
             Invalidate();
         }

@@ -30,6 +30,7 @@ namespace DiskMate
             {
                 int tw = Theme.MeasurePx(lblPageTitle.CreateGraphics(), lblPageTitle.Text, lblPageTitle.Font);
                 x = Math.Max(Theme.P(96), Theme.P(94) + tw + Theme.P(22));
+                lblPageTitle.Width = x - Theme.P(94);
             }
             if (lblLastScan != null)
             {
@@ -367,6 +368,7 @@ namespace DiskMate
             versionCard.Checking = true; versionCard.Invalidate();
             string latest = "";
             try { latest = VersionFeed.Latest(); } catch { }
+            if (VersionFeed.Info != null) CloudUpdate = VersionFeed.Info;
             versionCard.Checking = false;
             versionCard.SetLatest(latest);
         }
@@ -455,7 +457,7 @@ namespace DiskMate
         }
 
         // 后台线程把界面更新投递回 UI 线程；窗体已关闭时丢弃
-        private void Ui(Action action)
+        internal void Ui(Action action)
         {
             try
             {
@@ -500,6 +502,7 @@ namespace DiskMate
             ShowPhase(0);
             busy = true;
             scanCancel = false;
+            btnCancelScan.Enabled = true;
             // 按当前语言的文案设置，切语言后界面也能跟随
             lblScanTitle.Text = I18n.T("scan.title");
             lblScanStep.Text = I18n.T("scan.preparing");

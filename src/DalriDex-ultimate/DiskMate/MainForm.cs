@@ -18,7 +18,7 @@ namespace DiskMate
             else if (idx == 13) { ShowPage(4); EnterGamePage(); StartGameGateScan(); if (gateRing != null) gateRing.Value = 0.5; if (prgGate != null) prgGate.Value = 0.5; lblGateScanCount.Text = "5 / 11"; }
             else if (idx == 14) { ShowPage(7); StartSwitchView(1); if (startRing != null) startRing.Value = 0.52; if (startStage != null) { startStage.Bar.Value = 0.52; startStage.Pct.Text = "52%"; startStage.Step.Text = "正在读取用户与公共「启动」文件夹"; } }
             else if (idx == 15) { ShowPage(7); StartScanDone(); for (int i = 0; i < startRows.Count && i < 3; i++) { startRows[i].Selected = true; startRows[i].Invalidate(); } StartSyncStatus(); }
-            else if (idx == 16) { ShowPage(5); PcStartScan(); for (int i = 0; i < 1000; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); } for (int i = 0; i < pcRows.Count && i < 4; i++) { pcRows[i].Selected = true; pcRows[i].Invalidate(); } PcSyncSelection(); }
+            else if (idx == 16) { ShowPage(5); PcStartScan(); for (int i = 0; pcState != 2; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); } for (int i = 0; i < pcRows.Count && i < 4; i++) { pcRows[i].Selected = true; pcRows[i].Invalidate(); } PcSyncSelection(); }
             for (int i = 0; i < 40; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
             this.Refresh();
         }
@@ -76,6 +76,7 @@ namespace DiskMate
 
             LayoutPcPage();
             PcSwitchView(0);
+            PcRelang();
         }
 
         private Label PcLabel(Font font, Color color, string text, ContentAlignment align)
@@ -268,7 +269,7 @@ namespace DiskMate
                 row.Visible = show;
                 if (show)
                 {
-                    row.SetBounds(0, y, w, Theme.P(HomeHistLen));
+                    row.SetBounds(0, y + pcScroll.AutoScrollPosition.Y, w, Theme.P(HomeHistLen));
                     y += Theme.P(68);
                 }
             }

@@ -178,7 +178,7 @@ namespace DiskMate
                 else
                 {
                     chosen = null;
-                    return I18n.T("me.avatar.bad", "头像保存失败，请检查目录权限");
+                    return "头像保存失败，请检查目录权限";
                 }
                 loaded = false;
                 cached = null;

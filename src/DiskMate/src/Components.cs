@@ -206,7 +206,7 @@ namespace DiskMate
             }
             Rectangle rect = new Rectangle(0, 0, Width - 1, Height - 1);
             Theme.FillRound(graphics, rect, 10, Soft);
-            IconPainter.Draw(graphics, new RectangleF(16F, (Height - 18) / 2F, 18F, 18F), Kind == BannerKind.Warn ? "warning" : "check", Accent);
+            IconPainter.Draw(graphics, new RectangleF(16F, (Height - 18) / 2F, 18F, 18F), Kind == BannerKind.Warn || Kind == BannerKind.Error ? "warning" : "check", Accent);
             TextRenderer.DrawText(graphics, Message, Theme.Base,
                 new Rectangle(46, 0, Width - 92, Height), Accent,
                 TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);

@@ -169,21 +169,21 @@ namespace DiskMate
             {
                 if (mode == ModeNick)
                 {
-                    fNick.Error = I18n.T(err, "");
+                    fNick.Error = AuthDialog.ErrOf(err);
                 }
                 else if (err == "auth.err.oldpass")
                 {
-                    fOld.Error = I18n.T(err, "");
+                    fOld.Error = AuthDialog.ErrOf(err);
                 }
                 else if (err == "auth.err.pass")
                 {
-                    fNew.Error = I18n.T(err, "");
+                    fNew.Error = AuthDialog.ErrOf(err);
                 }
                 else if (err == "auth.err.pass2")
                 {
-                    fNew2.Error = I18n.T(err, "");
+                    fNew2.Error = AuthDialog.ErrOf(err);
                 }
-                msg.Show(I18n.T(err, ""), 2);
+                msg.Show(AuthDialog.ErrOf(err), 2);
                 Shake();
                 return;
             }

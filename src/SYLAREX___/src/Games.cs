@@ -255,6 +255,7 @@ namespace DiskMate
             if (gameScroll != null)
             {
                 gameScroll.Visible = true;
+                LayoutGamePage();
                 gameScroll.AutoScrollPosition = new Point(0, 0);
                 BeginInvoke(new MethodInvoker(delegate { gameScroll.AutoScrollPosition = new Point(0, 0); }));
             }

@@ -107,10 +107,11 @@ namespace DiskMate
         public int Selected
         {
             get { return selected; }
-            set { if (value != selected && value >= 0 && value <= 1) { selected = value; anim.Start(); Invalidate(); if (SelectedChanged != null) SelectedChanged(this, EventArgs.Empty); } }
+            set { if (value != selected && value >= 0 && value < Items.Length) { selected = value; if (Theme.Anim) anim.Start(); else pos = selected; Invalidate(); if (SelectedChanged != null) SelectedChanged(this, EventArgs.Empty); } }
         }
         public string[] Items = new string[2];
         public string[] Icons = new string[2];
+        public int[] Counts;
         private float pos;
         private Timer anim;
 
@@ -123,45 +124,55 @@ namespace DiskMate
             anim = new Timer { Interval = 15 };
             anim.Tick += (s, e) => { float d = selected - pos; if (Math.Abs(d) < 0.02f) { pos = selected; anim.Stop(); } else pos += d * 0.32f; Invalidate(); };
         }
-        protected override void OnMouseDown(MouseEventArgs e) { Selected = e.X > Width / 2 ? 1 : 0; base.OnMouseDown(e); }
+        protected override void OnMouseDown(MouseEventArgs e) { Selected = Math.Max(0, Math.Min(Items.Length - 1, e.X * Items.Length / Math.Max(1, Width))); base.OnMouseDown(e); }
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
             g.SmoothingMode = SmoothingMode.AntiAlias;
             Rectangle r = new Rectangle(0, 0, Math.Max(1, Width - 1), Math.Max(1, Height - 1));
-            Theme.FillRound(g, r, Height / 2, Color.FromArgb(240, 243, 250));
+            Theme.FillRound(g, r, Height / 2, Theme.Dark ? Theme.SurfaceAlt : Color.FromArgb(240, 243, 250));
             Theme.StrokeRound(g, r, Height / 2, Theme.Border);
             int pad = Theme.P(4);
-            int cw = (Width - pad * 2) / 2;
+            int cw = (Width - pad * 2) / Items.Length;
             int px = pad + (int)(pos * cw);
             Rectangle chip = new Rectangle(px, pad, cw, Height - pad * 2);
             Theme.FillRound(g, new Rectangle(chip.X, chip.Y + Theme.P(2), chip.Width, chip.Height), chip.Height / 2, Color.FromArgb(18, 30, 60, 120));
-            Theme.FillRound(g, chip, chip.Height / 2, Color.White);
-            Theme.StrokeRound(g, chip, chip.Height / 2, Color.FromArgb(196, 214, 250));
-            for (int i = 0; i < 2; i++)
+            Theme.FillRound(g, chip, chip.Height / 2, Theme.Dark ? Theme.Surface : Color.White);
+            Theme.StrokeRound(g, chip, chip.Height / 2, Theme.Dark ? Theme.Border : Color.FromArgb(196, 214, 250));
+            for (int i = 0; i < Items.Length; i++)
             {
                 bool sel = i == selected;
                 Rectangle rr = new Rectangle(pad + i * cw, 0, cw, Height);
                 Color fc = sel ? Theme.Primary : Theme.TextSub;
                 Font f = sel ? Theme.FPx(11.5f, FontStyle.Bold) : Theme.FPx(11.5f, FontStyle.Regular);
                 int iw = 0;
+                string cnt = Counts != null && i < Counts.Length ? " " + Counts[i] : "";
                 if (Icons != null && Icons.Length > i && !string.IsNullOrEmpty(Icons[i]))
                 {
                     iw = Theme.P(17);
                     try
                     {
-                        int tw = Theme.MeasurePx(g, Items[i] ?? "", f);
+                        int tw = Theme.MeasurePx(g, Items[i] ?? "", f) + Theme.MeasurePx(g, cnt, f);
                         int ix = Math.Max(rr.X + Theme.P(8), rr.X + (rr.Width - tw - iw) / 2);
                         IconPainter.Draw(g, new RectangleF(ix, (Height - Theme.P(14)) / 2, Theme.P(14), Theme.P(14)), Icons[i], fc);
                         Theme.DrawPx(g, Items[i], f, fc, new Rectangle(ix + iw + Theme.P(6), 0, rr.Right - ix - iw - Theme.P(6), Height), TextFormatFlags.VerticalCenter);
+                        int cx = ix + iw + Theme.P(6) + Theme.MeasurePx(g, Items[i] ?? "", f);
+                        Theme.DrawPx(g, cnt, f, sel ? Theme.Primary : Theme.TextFaint, new Rectangle(cx, 0, Math.Max(1, rr.Right - cx), Height), TextFormatFlags.VerticalCenter);
                         continue;
                     }
                     catch { iw = 0; }
                 }
-                Theme.DrawPx(g, Items[i] ?? "", f, fc, rr, Theme.Center);
+                if (cnt.Length == 0) { Theme.DrawPx(g, Items[i] ?? "", f, fc, rr, Theme.Center); continue; }
+                int lw = Theme.MeasurePx(g, Items[i] ?? "", f), lx = rr.X + (rr.Width - lw - Theme.MeasurePx(g, cnt, f)) / 2;
+                Theme.DrawPx(g, Items[i] ?? "", f, fc, new Rectangle(lx, 0, Math.Max(1, rr.Right - lx), Height), TextFormatFlags.VerticalCenter);
+                Theme.DrawPx(g, cnt, f, sel ? Theme.Primary : Theme.TextFaint, new Rectangle(lx + lw, 0, Math.Max(1, rr.Right - lx - lw), Height), TextFormatFlags.VerticalCenter);
             }
         }
     }
+
+    // N 段胶囊分段控件（设置页、大文件阈值、优化分类）
+    internal class PcSeg : NetSeg { }
+    internal class AuthTab : NetSeg { }
 
     // 输入框组件: Icon + TextBox
     internal class NetInput : Panel
@@ -265,6 +276,7 @@ namespace DiskMate
                 case T.Info: return Theme.PrimarySoft;
                 default: return Theme.SurfaceAlt;
             } } }
+        protected override void OnTextChanged(EventArgs e) { base.OnTextChanged(e); Invalidate(); }
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;

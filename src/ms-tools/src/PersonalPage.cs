@@ -294,7 +294,7 @@ namespace DiskMate {
                     BeginInvoke((Delegate)new MethodInvoker(() => {
                         loginBusy = false;
                         if (BtnLogin != null) { BtnLogin.Enabled = true; BtnLogin.Text = I18n.T("auth.loginBtn", "登 录"); }
-                        if (err.Length > 0) {
+                        if (!string.IsNullOrEmpty(err)) {
                             loginErr = AuthDialog.ErrOf(err);
                             Invalidate();
                             return;
@@ -420,7 +420,7 @@ namespace DiskMate {
                 if (!same) ShowUpgrade();
             } else {
                 memberMsgKind = 2;
-                memberMsg = I18n.T(err, err);
+                memberMsg = AuthDialog.ErrOf(err);
                 Invalidate();
             }
         }

@@ -244,6 +244,7 @@ namespace DiskMate
             string[] parts = a.Dns.Split(',');
             inDns1.Text = parts.Length > 0 ? parts[0] : "";
             inDns2.Text = parts.Length > 1 ? parts[1] : "";
+            picked = -1;
             if (picked < 0)
             {
                 for (int i = 0; i < chips.Length; i++) chips[i].Selected = false;

@@ -1,0 +1,375 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using WinTimer = System.Windows.Forms.Timer;
+
+namespace DiskMate.Tests
+{
+    // Window start, sidebar, language, close (issue 3); home, analyze & clean, big files, log page (issue 4).
+    // The clean job deletes for real: only in the run's throw-away home and working folder, seeded here.
+    public class ShellTests : IDisposable
+    {
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+        static readonly string Home = Environment.GetEnvironmentVariable("HOME"), Data = Environment.GetEnvironmentVariable("XDG_DATA_HOME"),
+            Conf = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        readonly string state = TestEnv.Dir("shell-stub-state"), oldState = Environment.GetEnvironmentVariable("DISKMATE_STUB_STATE");
+        readonly string oldApi = AppSettings.ApiBase, oldPing = AppSettings.PingTarget;
+        MainForm form;
+        HttpListener server;
+
+        public ShellTests() { Environment.SetEnvironmentVariable("DISKMATE_STUB_STATE", state); AuthStore.Logout(); }
+
+        public void Dispose()
+        {
+            if (form != null && !form.IsDisposed) { Pump(() => !(bool)Get("busy"), 60000); Set("exiting", true); form.Close(); form.Dispose(); }
+            if (server != null) server.Close();
+            AuthStore.Logout();
+            Setting("ApiBase", oldApi); Setting("PingTarget", oldPing);
+            Environment.SetEnvironmentVariable("DISKMATE_STUB_STATE", oldState);
+        }
+
+        static void Setting(string name, string v) { typeof(AppSettings).GetProperty(name).SetValue(null, v); }
+        static bool Pump(Func<bool> done, int ms = 10000) { return TestEnv.Pump(done, ms); }
+        object Get(string n) { return typeof(MainForm).GetField(n, Any).GetValue(form); }
+        T Ctl<T>(string n) { return (T)Get(n); }
+        void Set(string n, object v) { typeof(MainForm).GetField(n, Any).SetValue(form, v); }
+        object Call(string n, params object[] a) { return typeof(MainForm).GetMethods(Any).First(m => m.Name == n && m.GetParameters().Length == a.Length).Invoke(form, a); }
+        static void Click(Control c) { typeof(Control).GetMethod("OnClick", Any).Invoke(c, new object[] { EventArgs.Empty }); }
+        string LogText { get { return form.LogBox.Text; } }
+        List<CleanItem> All { get { return (List<CleanItem>)Get("all"); } }
+        string StubLog(string f) { string p = Path.Combine(state, f); return File.Exists(p) ? File.ReadAllText(p) : ""; }
+
+        MainForm Start() { form = new MainForm(); form.Show(); Application.DoEvents(); return form; }
+
+        static void RunMain() { typeof(MainForm).Assembly.GetType("DiskMate.Program").GetMethod("Main", Any).Invoke(null, null); }
+
+        // Answers the next modal dialog of type T (after look, if given) once it shows.
+        static void Answer<T>(DialogResult r, Action<T> look = null) where T : Form
+        {
+            var t = new WinTimer { Interval = 50 };
+            t.Tick += (s, e) =>
+            {
+                T d = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (d == null) return;
+                t.Stop();
+                if (look != null) look(d);
+                d.DialogResult = r;
+            };
+            t.Start();
+        }
+
+        // A back end on 127.0.0.1 answering path → JSON.
+        void Serve(Dictionary<string, string> routes)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0); probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
+            server = new HttpListener();
+            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = server.GetContext();
+                        string body;
+                        byte[] b = Encoding.UTF8.GetBytes(routes.TryGetValue(c.Request.Url.AbsolutePath, out body) ? body : "{\"ok\":false}");
+                        c.Response.ContentType = "application/json";
+                        c.Response.OutputStream.Write(b, 0, b.Length);
+                        c.Response.Close();
+                    }
+                }
+                catch { }
+            }) { IsBackground = true }.Start();
+            Setting("ApiBase", "http://127.0.0.1:" + port);
+        }
+
+        [Fact]
+        public void MainStartsTheWindowThenOffersTheNewerVersion()
+        {
+            Serve(new Dictionary<string, string> {
+                { "/api/client/maintenance", "{\"ok\":true,\"on\":false}" },
+                { "/api/client/version", "{\"ok\":true,\"version\":{\"version\":\"9.9.9\",\"url\":\"http://127.0.0.1/x.zip\"}}" } });
+            var seen = new List<object>();
+            Answer<UpdateDialog>(DialogResult.Cancel, d =>
+            {
+                form = Application.OpenForms.OfType<MainForm>().Single();
+                seen.AddRange(new object[] { form.ClientSize, Ctl<Panel>("sidebar").Width, Ctl<Panel>("topbar").Height, Ctl<Panel>("pageHome").Visible,
+                    Get("phase"), ((UpdateInfo)Get("CloudUpdate")).Version, form.HasTrayIcon });
+                form.BeginInvoke(new Action(() => { Set("exiting", true); form.Close(); }));
+            });
+            RunMain();
+            Assert.Equal(new object[] { Theme.WindowSize(1288, 853), Theme.P(216), Theme.P(120), true, -1, "9.9.9", true }, seen);
+            Assert.Contains("◆ 程序启动  ", LogText);
+            Assert.Contains("◆ 管理员权限：", LogText);
+            Assert.Contains("◆ 版本 1.0.2 · 窗口 ", LogText);
+            Assert.Contains(Ctl<Badge>("chipAdmin").Text, new[] { I18n.T("admin.chipYes"), I18n.T("admin.chipNo") });
+        }
+
+        [Fact]
+        public void MaintenanceShowsOnlyItsDialog()
+        {
+            Serve(new Dictionary<string, string> { { "/api/client/maintenance", "{\"ok\":true,\"on\":true,\"title\":\"维护\",\"body\":\"稍后\"}" } });
+            bool shown = false, window = true;
+            Answer<MaintenanceDialog>(DialogResult.OK, d => { shown = true; window = Application.OpenForms.OfType<MainForm>().Any(); });
+            RunMain();
+            Assert.True(shown);
+            Assert.False(window);
+        }
+
+        [Fact]
+        public void SidebarOpensOnePageAndSignedOutGatedRowsAskToSignIn()
+        {
+            Start();
+            Click(Ctl<NavItem>("navBig"));
+            Assert.True(Ctl<Panel>("pageBig").Visible && Ctl<NavItem>("navBig").Active);
+            Assert.False(Ctl<Panel>("pageHome").Visible || Ctl<NavItem>("navHome").Active);
+            Assert.Equal(I18n.T("nav.big"), Ctl<Label>("lblPageTitle").Text);
+            Assert.Equal("folder", Ctl<PageMark>("pageMark").Icon);
+            Assert.Contains("➜ 打开页面 · " + I18n.T("nav.big"), LogText);
+            Answer<AuthDialog>(DialogResult.Cancel);
+            Click(Ctl<NavItem>("navCache"));
+            Assert.True(Ctl<Panel>("pageBig").Visible);
+            Assert.False(Ctl<Panel>("pageCache").Visible);
+            Assert.Contains("未登录 · 已取消打开 " + I18n.T("nav.cache"), LogText);
+        }
+
+        [Fact]
+        public void TooLowTierShowsTheLockDialogAndItsGoButtonOpensThePersonalPage()
+        {
+            Serve(new Dictionary<string, string> { { "/api/client/login", "{\"ok\":true,\"user\":{\"nick\":\"tester\",\"tier\":\"normal\"}}" } });
+            Assert.Null(AuthStore.Login("tester@qq.com", "secret1"));
+            Start();
+            Answer<LockDialog>(DialogResult.Cancel);
+            Click(Ctl<NavItem>("navGame"));
+            Assert.True(Ctl<Panel>("pageHome").Visible);
+            Assert.Contains("稍后再开通 " + Tier.Label(TierKind.Pro), LogText);
+            Answer<LockDialog>(DialogResult.OK);
+            Click(Ctl<NavItem>("navPc"));
+            Assert.False(Ctl<Panel>("pagePc").Visible);
+            Assert.True(Ctl<Panel>("pageMe").Visible);
+        }
+
+        [Fact]
+        public void LanguageSwitchRetextsTheWindowAndIsSaved()
+        {
+            Start();
+            try
+            {
+                form.TestLanguage("en-US");
+                Assert.Equal(I18n.T("nav.big"), Ctl<NavItem>("navBig").Text);
+                Assert.DoesNotContain("大", Ctl<NavItem>("navBig").Text);
+                Assert.Equal(I18n.T("nav.home"), Ctl<Label>("lblPageTitle").Text);
+                Assert.Equal(I18n.T("home.cpu"), Ctl<HomeTile>("tileCpu").Title);
+                Assert.Equal(I18n.T("stat.low"), Ctl<MetricCard>("cardLow").Title);
+                Assert.Contains("lang=en-US", File.ReadAllText(AppSettings.ActivePath));
+            }
+            finally { form.TestLanguage("zh-CN"); }
+        }
+
+        [Fact]
+        public void ClosingAsksThenStaysOrGoesToTheTray()
+        {
+            Start();
+            Answer<ExitDialog>(DialogResult.Cancel);
+            form.Close();
+            Assert.True(form.Visible);
+            Assert.Contains("关闭窗口 · 已取消", LogText);
+            Answer<ExitDialog>(DialogResult.Yes);
+            form.Close();
+            Assert.False(form.IsDisposed || form.Visible);
+            Assert.Contains("已缩小到托盘", LogText);
+        }
+
+        [Fact]
+        public void HomeSamplesFillTheFourTilesEverySecondOnlyOnTheHomePage()
+        {
+            Setting("PingTarget", "127.0.0.1");
+            Start();
+            var net = (List<float>)Get("histNet");
+            Assert.True(Pump(() => net.Count >= 2 && ((List<float>)Get("histMem")).Count >= 2));
+            Assert.Matches(@"^\d+%$", Ctl<HomeTile>("tileCpu").Value);
+            Assert.Matches(@"^\d+%$", Ctl<HomeTile>("tileMem").Value);
+            Assert.Equal(new[] { "—", I18n.T("home.gpu.na") }, new[] { Ctl<HomeTile>("tileGpu").Value, Ctl<HomeTile>("tileGpu").Sub });
+            Assert.Matches(@"^\d+ ms$", Ctl<HomeTile>("tileNet").Value);
+            Assert.Equal(I18n.F("home.net.sub", "127.0.0.1", 0), Ctl<HomeTile>("tileNet").Sub);
+            Call("ShowPage", 2);
+            Assert.False(Ctl<WinTimer>("homeTimer").Enabled);
+            int n = net.Count;
+            Thread.Sleep(1500); Application.DoEvents();
+            Assert.Equal(n, net.Count);
+            Setting("PingTarget", "");
+            Call("SetHomeText");
+            Assert.Equal(I18n.T("home.net.na"), Ctl<HomeTile>("tileNet").Sub);
+            for (int i = 0; i < 70; i++) Call("Push", net, -1f);
+            Assert.Equal(MainForm.HomeHistLen, net.Count);
+        }
+
+        static long Fill(string dir, int kb)
+        {
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            File.WriteAllBytes(Path.Combine(dir, "a.bin"), new byte[kb * 1024]);
+            File.WriteAllBytes(Path.Combine(dir, "sub", "b.bin"), new byte[1024]);
+            return kb * 1024 + 1024;
+        }
+
+        void Driver(string inf, string version, bool inUse = false)
+        {
+            Directory.CreateDirectory(Path.Combine(state, "pnputil"));
+            File.WriteAllText(Path.Combine(state, "pnputil", inf), "Original Name: net1.inf\nDriver Version: " + version + "\n" + (inUse ? "In Use: yes\n" : ""));
+        }
+
+        // Seeds the profile, scans through the page and returns the seeded sizes by item key.
+        Dictionary<string, long> Scan()
+        {
+            var seeded = new Dictionary<string, long> {
+                { "temp-user", Fill(Path.Combine(Data, "Temp"), 64) }, { "temp-win", Fill("Temp", 32) },
+                { "npm", Fill(Path.Combine(Conf, "npm-cache"), 16) }, { "nuget", Fill(Path.Combine(Home, ".nuget", "packages"), 48) },
+                { "prefetch", Fill("Prefetch", 8) }, { "chrome", Fill(Path.Combine(Data, "Google", "Chrome", "User Data", "Default", "Cache"), 24) } };
+            Driver("oem1.inf", "01/02/2020 1.0.0.0"); Driver("oem2.inf", "03/04/2022 2.0.0.0");
+            Start();
+            form.TestBeginScan();
+            Assert.True(Pump(() => (int)Get("phase") == 1 && !(bool)Get("busy"), 60000));
+            return seeded;
+        }
+
+        [Fact]
+        public void ScanListsTheSeededItemsWithTheirRisksTicksLowRiskAndFilters()
+        {
+            var seeded = Scan();
+            foreach (var kv in seeded) Assert.Equal(kv.Value, All.Single(i => i.Key == kv.Key).Size);
+            foreach (string k in new[] { "temp-user", "temp-win", "npm", "nuget", "prefetch" }) Assert.Equal(0, All.Single(i => i.Key == k).Risk);
+            Assert.Equal(new[] { 1, 1 }, new[] { "chrome", "drivers" }.Select(k => All.Single(i => i.Key == k).Risk));
+            Assert.Equal(1, All.Single(i => i.Key == "drivers").Count);
+            Assert.All(All, i => Assert.Equal(i.Risk == 0, i.Checked));
+            Assert.Equal(I18n.F("scan.done", All.Count, Theme.Fmt(All.Sum(i => i.Size))), Ctl<Banner>("banner").Message);
+            Assert.Equal(I18n.F("stat.items", All.Count), Ctl<MetricCard>("cardTotal").Sub);
+            Func<string[]> rows = () => Ctl<ItemList>("lvItems").Items.Cast<ListViewItem>().Select(r => ((CleanItem)r.Tag).Key).OrderBy(k => k).ToArray();
+            Call("SetFilter", 1);
+            Assert.Equal(new[] { "chrome", "drivers" }, rows());
+            Call("SetFilter", -1);
+            ((TextBox)typeof(SearchBox).GetField("input", Any).GetValue(Get("search"))).Text = "npm";
+            Assert.Equal(new[] { "npm" }, rows());
+        }
+
+        [Fact]
+        public void CleanDeletesExactlyTheTickedItemsAndReportsTheFreedSize()
+        {
+            Scan();
+            List<CleanItem> ticked = All.Where(i => i.Checked).ToList(), kept = All.Where(i => !i.Checked).ToList();
+            Answer<ConfirmDialog>(DialogResult.OK);
+            Call("StartClean");
+            Assert.True(Pump(() => (int)Get("phase") == 1 && !(bool)Get("busy"), 60000));
+            foreach (CleanItem it in ticked) foreach (string t in it.Targets) Assert.Empty(Directory.GetFileSystemEntries(t));
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(Data, "Google", "Chrome", "User Data", "Default", "Cache"), "*", SearchOption.AllDirectories).Length);
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(state, "pnputil")).Length);
+            Assert.Equal(kept, All);
+            Assert.Contains("✔ 清理完成 · 释放 " + Theme.Fmt(ticked.Sum(i => i.Size)) + "，", LogText);
+            Assert.StartsWith(I18n.F("toast.cleanDone", Theme.Fmt(ticked.Sum(i => i.Size)), "|").Split('|')[0], Ctl<Banner>("banner").Message);
+        }
+
+        [Fact]
+        public void CancelledScanChangesNothingAndTheNextScanCanBeCancelledAgain()
+        {
+            Start();
+            form.TestBeginScan();
+            Call("CancelScan");
+            Assert.True(Pump(() => !(bool)Get("busy"), 60000));
+            Assert.Equal(-1, (int)Get("phase"));
+            Assert.Equal(I18n.T("scan.cancelled"), Ctl<Banner>("banner").Message);
+            Assert.Contains("! 扫描已取消 · 未产生修改", LogText);
+            form.TestBeginScan();
+            Assert.True(Ctl<FlatButton>("btnCancelScan").Enabled);
+        }
+
+        [Fact]
+        public void DriverPruneCountsPackagesTheSystemRefuses()
+        {
+            Driver("oem1.inf", "01/02/2020 1.0.0.0"); Driver("oem2.inf", "01/02/2021 1.5.0.0", true); Driver("oem3.inf", "03/04/2022 2.0.0.0");
+            var log = new StringBuilder();
+            typeof(MainForm).GetMethod("PruneDrivers", Any).Invoke(null, new object[] { log });
+            Assert.StartsWith("旧驱动包：删除 1 个，系统拒绝 1 个", log.ToString());
+            Assert.Equal(new[] { "oem2.inf", "oem3.inf" }, Directory.GetFiles(Path.Combine(state, "pnputil")).Select(Path.GetFileName).OrderBy(f => f));
+        }
+
+        [Fact]
+        public void BigFilesListsOnlyFilesOverTheThresholdLargestFirstAndRevealsOne()
+        {
+            string dir = Path.Combine(Home, "Videos");
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            string[] files = { "big.mkv", "mid.mkv", "small.mkv" };
+            long[] mb = { 300, 250, 150 };
+            for (int i = 0; i < 3; i++) using (var f = File.Create(Path.Combine(dir, files[i]))) f.SetLength(mb[i] << 20);
+            Start();
+            Call("ShowPage", 2);
+            Call("StartBigScan");
+            Assert.True(Pump(() => !(bool)Get("busy"), 120000));
+            ListView lv = Ctl<ListView>("lvBig");
+            List<string> rows = lv.Items.Cast<ListViewItem>().Select(r => r.SubItems[1].Text).ToList();
+            int big = rows.IndexOf(Path.Combine(dir, "big.mkv"));
+            Assert.True(big >= 0 && big < rows.IndexOf(Path.Combine(dir, "mid.mkv")));
+            Assert.DoesNotContain(Path.Combine(dir, "small.mkv"), rows);
+            Assert.Equal("300.0 MB", lv.Items[big].SubItems[0].Text);
+            Assert.Contains("◦ 大文件扫描 · 命中 " + rows.Count + " 个", LogText);
+            lv.Items[big].Selected = true;
+            Call("RevealBigFile");
+            Assert.True(Pump(() => StubLog("explorer.log").Contains("/select," + Path.Combine(dir, "big.mkv"))));
+        }
+
+        static FlatButton Button(Control root, string tag)
+        {
+            foreach (Control c in root.Controls)
+            {
+                if (c is FlatButton && (c.Tag as string) == tag) return (FlatButton)c;
+                FlatButton b = Button(c, tag);
+                if (b != null) return b;
+            }
+            return null;
+        }
+
+        [Fact]
+        public void LogLinesReachThePageInTheirColourAndTheDailyFile()
+        {
+            Start();
+            Call("Log", "壳测试一行", LogKind.Err);
+            RichTextBox box = form.LogBox;
+            Assert.Contains("图例", box.Text);
+            Assert.Contains("✖ 壳测试一行", box.Text);
+            box.Select(box.Text.IndexOf("壳测试一行"), 5);
+            Assert.Equal(Color.FromArgb(255, 120, 120).ToArgb(), box.SelectionColor.ToArgb());
+            string file = (string)Get("logFile");
+            Assert.Equal(Path.Combine(Data, "DiskMate", "logs", "diskmate-" + DateTime.Now.ToString("yyyyMMdd") + ".log"), file);
+            Assert.Contains("] [ERR] 壳测试一行", File.ReadAllText(file));
+            Panel page = Ctl<Panel>("pageLog");
+            Button(page, "log.open").PerformClick();
+            Assert.True(Pump(() => StubLog("explorer.log").Contains(Path.Combine(Data, "DiskMate", "logs"))));
+            Button(page, "log.clear").PerformClick();
+            Assert.Equal("", box.Text);
+        }
+
+        [Fact]
+        public void ResultToolbarKeepsItsDesignPlacesAndNeverOverlapsWhenNarrow()
+        {
+            Start();
+            Call("ShowPage", 1); Call("ShowPhase", 1);
+            Control search = Ctl<Control>("search"), sel = Ctl<Control>("lblSelected"), low = Ctl<Control>("btnSelectLow"), go = Ctl<Control>("btnCleanNow");
+            Control bar = search.Parent;
+            bar.Width = Theme.P(1100);
+            Assert.Equal(new[] { Theme.P(300), Theme.P(316), bar.Width }, new[] { search.Width, sel.Left, go.Right });
+            bar.Width = Theme.P(560);
+            Assert.True(search.Right < sel.Left && sel.Right <= low.Left && low.Right < go.Left);
+        }
+    }
+}

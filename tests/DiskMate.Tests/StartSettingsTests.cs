@@ -31,6 +31,7 @@ namespace DiskMate.Tests
             Set("exiting", true);
             form.Close();
             form.Dispose();
+            Unhook(form);
             AppSettings.AutoStart = AppSettings.TrayOnStart = false;
             AppSettings.BackupDir = AppSettings.DefaultBackupDir;
             AppSettings.BackupKeep = 10; AppSettings.LogDays = 30; AppSettings.Animations = true; AppSettings.ThemeMode = "light";
@@ -48,6 +49,12 @@ namespace DiskMate.Tests
         string[] Index() { string p = Path.Combine(AppSettings.BackupDir, "index.txt"); return File.Exists(p) ? File.ReadAllLines(p) : new string[0]; }
         static string RunValue(string name) { using (RegistryKey k = Registry.CurrentUser.OpenSubKey(Run)) return k == null ? null : k.GetValue(name) as string; }
         static void SetRun(string name, string cmd) { using (RegistryKey k = Registry.CurrentUser.CreateSubKey(Run)) k.SetValue(name, cmd); }
+        // A disposed form must not stay on the static I18n.Changed (a later language switch would retext it).
+        static void Unhook(MainForm f)
+        {
+            EventHandler all = (EventHandler)typeof(I18n).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (all != null) foreach (Delegate h in all.GetInvocationList()) if (h.Target == f) I18n.Changed -= (EventHandler)h;
+        }
         static void Reload() { typeof(AppSettings).TypeInitializer.Invoke(null, null); }
 
         void Scan()
@@ -119,6 +126,7 @@ namespace DiskMate.Tests
         {
             string ini = AppSettings.ActivePath;
             Directory.CreateDirectory(Path.GetDirectoryName(ini));
+            string had = File.Exists(ini) ? File.ReadAllText(ini) : "";
             File.WriteAllText(ini, "lang=zh-CN\nlogDays=13\nnote=kept\n");
             Reload();
             Assert.Equal(30, AppSettings.LogDays);   // 13 is not one of 7/30/90/0
@@ -141,6 +149,8 @@ namespace DiskMate.Tests
             Assert.True(AppSettings.TrayOnStart);
             Ctl<PcSwitch>("swAuto").On = false;
             Assert.Null(RunValue("SYLAREX"));
+            File.WriteAllText(ini, had);   // other tests' lines (api=) come back
+            Reload();
         }
 
         [Fact]
@@ -188,7 +198,7 @@ namespace DiskMate.Tests
             {
                 typeof(MainForm).GetField("exiting", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f2, true);
                 ((NotifyIcon)typeof(MainForm).GetField("tray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f2)).Dispose();
-                f2.Close(); f2.Dispose();
+                f2.Close(); f2.Dispose(); Unhook(f2);
             }
         }
 

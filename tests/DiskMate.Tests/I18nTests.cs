@@ -13,6 +13,7 @@ namespace DiskMate.Tests
         public I18nTests()
         {
             Assert.StartsWith(TestEnv.Root, Ini);
+            TestEnv.ForgetDisposedForms();
             Clean();
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -31,6 +32,17 @@ namespace DiskMate.Tests
             if (Directory.Exists(d)) Directory.Delete(d, true);
             Directory.CreateDirectory(d);
             return d;
+        }
+
+        // Every MainForm subscribes to the static I18n.Changed and the program never needs to let go (it has one window);
+        // tests make many, so before a language switch the disposed ones of earlier tests are taken off.
+        public static void ForgetDisposedForms()
+        {
+            var f = typeof(I18n).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static);
+            var all = f.GetValue(null) as EventHandler;
+            if (all == null) return;
+            foreach (Delegate h in all.GetInvocationList())
+                if (h.Target is Control && ((Control)h.Target).IsDisposed) I18n.Changed -= (EventHandler)h;
         }
 
         // Pumps the UI until done() holds or the time runs out; returns done().

@@ -52,13 +52,15 @@ namespace DiskMate.Tests
 
         static void RunMain() { typeof(MainForm).Assembly.GetType("DiskMate.Program").GetMethod("Main", Any).Invoke(null, null); }
 
-        // Answers the next modal dialog of type T (after look, if given) once it shows.
-        static void Answer<T>(DialogResult r, Action<T> look = null) where T : Form
+        // Answers the next modal dialog of type T (after look, if given) once it shows. Inside Application.Run,
+        // Mono lists a dialog only among its owner's OwnedForms.
+        void Answer<T>(DialogResult r, Action<T> look = null) where T : Form
         {
             var t = new WinTimer { Interval = 50 };
             t.Tick += (s, e) =>
             {
-                T d = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null) form = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+                T d = Application.OpenForms.OfType<T>().Concat(form == null ? new T[0] : form.OwnedForms.OfType<T>()).FirstOrDefault(f => f.Visible);
                 if (d == null) return;
                 t.Stop();
                 if (look != null) look(d);
@@ -103,7 +105,6 @@ namespace DiskMate.Tests
             var seen = new List<object>();
             Answer<UpdateDialog>(DialogResult.Cancel, d =>
             {
-                form = Application.OpenForms.OfType<MainForm>().Single();
                 seen.AddRange(new object[] { form.ClientSize, Ctl<Panel>("sidebar").Width, Ctl<Panel>("topbar").Height, Ctl<Panel>("pageHome").Visible,
                     Get("phase"), ((UpdateInfo)Get("CloudUpdate")).Version, form.HasTrayIcon });
                 form.BeginInvoke(new Action(() => { Set("exiting", true); form.Close(); }));

@@ -73,6 +73,7 @@ namespace DiskMate
             };
             homeTimer = new System.Windows.Forms.Timer { Interval = 1000 };
             homeTimer.Tick += delegate { SampleHome(); };
+            Disposed += delegate { homeTimer.Stop(); };
             SetHomeText();
         }
 

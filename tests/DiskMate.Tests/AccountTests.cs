@@ -282,9 +282,6 @@ namespace DiskMate.Tests
                 typeof(MainForm).GetField("exiting", Any).SetValue(form, true);
                 form.Close();
                 form.Dispose();
-                // the disposed window leaves the static I18n.Changed (a later language switch would retext it)
-                var all = (EventHandler)typeof(I18n).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                foreach (Delegate h in all.GetInvocationList()) if (h.Target == form) I18n.Changed -= (EventHandler)h;
             }
         }
 

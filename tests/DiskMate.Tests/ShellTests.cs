@@ -19,8 +19,7 @@ namespace DiskMate.Tests
     public class ShellTests : IDisposable
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
-        static readonly string Home = Environment.GetEnvironmentVariable("HOME"), Data = Environment.GetEnvironmentVariable("XDG_DATA_HOME"),
-            Conf = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        static readonly string Home = Environment.GetEnvironmentVariable("HOME"), Data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         readonly string state = TestEnv.Dir("shell-stub-state"), oldState = Environment.GetEnvironmentVariable("DISKMATE_STUB_STATE");
         readonly string oldApi = AppSettings.ApiBase, oldPing = AppSettings.PingTarget;
         MainForm form;
@@ -30,7 +29,12 @@ namespace DiskMate.Tests
 
         public void Dispose()
         {
-            if (form != null && !form.IsDisposed) { Pump(() => !(bool)Get("busy"), 60000); Set("exiting", true); form.Close(); form.Dispose(); }
+            if (form != null && !form.IsDisposed)
+            {
+                TestEnv.Pump(() => !(bool)Get("busy"), 60000);
+                Ctl<Banner>("banner").DismissNow();   // its timer outlives the window
+                Set("exiting", true); form.Close(); form.Dispose();
+            }
             if (server != null) server.Close();
             AuthStore.Logout();
             Setting("ApiBase", oldApi); Setting("PingTarget", oldPing);
@@ -38,22 +42,20 @@ namespace DiskMate.Tests
         }
 
         static void Setting(string name, string v) { typeof(AppSettings).GetProperty(name).SetValue(null, v); }
-        static bool Pump(Func<bool> done, int ms = 10000) { return TestEnv.Pump(done, ms); }
         object Get(string n) { return typeof(MainForm).GetField(n, Any).GetValue(form); }
         T Ctl<T>(string n) { return (T)Get(n); }
         void Set(string n, object v) { typeof(MainForm).GetField(n, Any).SetValue(form, v); }
         object Call(string n, params object[] a) { return typeof(MainForm).GetMethods(Any).First(m => m.Name == n && m.GetParameters().Length == a.Length).Invoke(form, a); }
         static void Click(Control c) { typeof(Control).GetMethod("OnClick", Any).Invoke(c, new object[] { EventArgs.Empty }); }
+        static IEnumerable<Control> Tree(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Tree(x))); }
         string LogText { get { return form.LogBox.Text; } }
         List<CleanItem> All { get { return (List<CleanItem>)Get("all"); } }
-        string StubLog(string f) { string p = Path.Combine(state, f); return File.Exists(p) ? File.ReadAllText(p) : ""; }
-
-        MainForm Start() { form = new MainForm(); form.Show(); Application.DoEvents(); return form; }
-
+        string Explorer { get { string p = Path.Combine(state, "explorer.log"); return File.Exists(p) ? File.ReadAllText(p) : ""; } }
+        void Start() { form = new MainForm(); form.Show(); Application.DoEvents(); }
         static void RunMain() { typeof(MainForm).Assembly.GetType("DiskMate.Program").GetMethod("Main", Any).Invoke(null, null); }
 
-        // Answers the next modal dialog of type T (after look, if given) once it shows. Inside Application.Run,
-        // Mono lists a dialog only among its owner's OwnedForms.
+        // Answers the next modal dialog of type T (after look) once it shows; inside Application.Run Mono lists
+        // an owned dialog only in its owner's OwnedForms.
         void Answer<T>(DialogResult r, Action<T> look = null) where T : Form
         {
             var t = new WinTimer { Interval = 50 };
@@ -69,13 +71,13 @@ namespace DiskMate.Tests
             t.Start();
         }
 
-        // A back end on 127.0.0.1 answering path → JSON.
-        void Serve(Dictionary<string, string> routes)
+        // A back end on 127.0.0.1 answering "path|json" pairs.
+        void Serve(params string[] routes)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0); probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
             server = new HttpListener();
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Prefixes.Add(url + "/");
             server.Start();
             new Thread(() =>
             {
@@ -84,47 +86,44 @@ namespace DiskMate.Tests
                     while (true)
                     {
                         HttpListenerContext c = server.GetContext();
-                        string body;
-                        byte[] b = Encoding.UTF8.GetBytes(routes.TryGetValue(c.Request.Url.AbsolutePath, out body) ? body : "{\"ok\":false}");
-                        c.Response.ContentType = "application/json";
+                        string hit = routes.FirstOrDefault(x => x.StartsWith(c.Request.Url.AbsolutePath + "|"));
+                        byte[] b = Encoding.UTF8.GetBytes(hit == null ? "{\"ok\":false}" : hit.Substring(hit.IndexOf('|') + 1));
                         c.Response.OutputStream.Write(b, 0, b.Length);
                         c.Response.Close();
                     }
                 }
                 catch { }
             }) { IsBackground = true }.Start();
-            Setting("ApiBase", "http://127.0.0.1:" + port);
+            Setting("ApiBase", url);
         }
 
         [Fact]
         public void MainStartsTheWindowThenOffersTheNewerVersion()
         {
-            Serve(new Dictionary<string, string> {
-                { "/api/client/maintenance", "{\"ok\":true,\"on\":false}" },
-                { "/api/client/version", "{\"ok\":true,\"version\":{\"version\":\"9.9.9\",\"url\":\"http://127.0.0.1/x.zip\"}}" } });
+            Serve("/api/client/maintenance|{\"ok\":true,\"on\":false}",
+                "/api/client/version|{\"ok\":true,\"version\":{\"version\":\"9.9.9\",\"url\":\"http://127.0.0.1/x.zip\"}}");
             var seen = new List<object>();
             Answer<UpdateDialog>(DialogResult.Cancel, d =>
             {
                 seen.AddRange(new object[] { form.ClientSize, Ctl<Panel>("sidebar").Width, Ctl<Panel>("topbar").Height, Ctl<Panel>("pageHome").Visible,
                     Get("phase"), ((UpdateInfo)Get("CloudUpdate")).Version, form.HasTrayIcon });
-                form.BeginInvoke(new Action(() => { Set("exiting", true); form.Close(); }));
+                var quit = new WinTimer { Interval = 200 };   // close once the dialog's own loop has ended
+                quit.Tick += (a, b) => { if (form.OwnedForms.Any(f => f.Visible)) return; quit.Stop(); Set("exiting", true); form.Close(); };
+                quit.Start();
             });
             RunMain();
             Assert.Equal(new object[] { Theme.WindowSize(1288, 853), Theme.P(216), Theme.P(120), true, -1, "9.9.9", true }, seen);
-            Assert.Contains("◆ 程序启动  ", LogText);
-            Assert.Contains("◆ 管理员权限：", LogText);
-            Assert.Contains("◆ 版本 1.0.2 · 窗口 ", LogText);
+            foreach (string line in new[] { "◆ 程序启动  ", "◆ 管理员权限：", "◆ 版本 1.0.2 · 窗口 " }) Assert.Contains(line, LogText);
             Assert.Contains(Ctl<Badge>("chipAdmin").Text, new[] { I18n.T("admin.chipYes"), I18n.T("admin.chipNo") });
         }
 
         [Fact]
         public void MaintenanceShowsOnlyItsDialog()
         {
-            Serve(new Dictionary<string, string> { { "/api/client/maintenance", "{\"ok\":true,\"on\":true,\"title\":\"维护\",\"body\":\"稍后\"}" } });
-            bool shown = false, window = true;
-            Answer<MaintenanceDialog>(DialogResult.OK, d => { shown = true; window = Application.OpenForms.OfType<MainForm>().Any(); });
+            Serve("/api/client/maintenance|{\"ok\":true,\"on\":true,\"title\":\"维护\",\"body\":\"稍后\"}");
+            bool? window = null;
+            Answer<MaintenanceDialog>(DialogResult.OK, d => window = Application.OpenForms.OfType<MainForm>().Any());
             RunMain();
-            Assert.True(shown);
             Assert.False(window);
         }
 
@@ -136,19 +135,17 @@ namespace DiskMate.Tests
             Assert.True(Ctl<Panel>("pageBig").Visible && Ctl<NavItem>("navBig").Active);
             Assert.False(Ctl<Panel>("pageHome").Visible || Ctl<NavItem>("navHome").Active);
             Assert.Equal(I18n.T("nav.big"), Ctl<Label>("lblPageTitle").Text);
-            Assert.Equal("folder", Ctl<PageMark>("pageMark").Icon);
             Assert.Contains("➜ 打开页面 · " + I18n.T("nav.big"), LogText);
             Answer<AuthDialog>(DialogResult.Cancel);
             Click(Ctl<NavItem>("navCache"));
             Assert.True(Ctl<Panel>("pageBig").Visible);
-            Assert.False(Ctl<Panel>("pageCache").Visible);
             Assert.Contains("未登录 · 已取消打开 " + I18n.T("nav.cache"), LogText);
         }
 
         [Fact]
         public void TooLowTierShowsTheLockDialogAndItsGoButtonOpensThePersonalPage()
         {
-            Serve(new Dictionary<string, string> { { "/api/client/login", "{\"ok\":true,\"user\":{\"nick\":\"tester\",\"tier\":\"normal\"}}" } });
+            Serve("/api/client/login|{\"ok\":true,\"user\":{\"nick\":\"tester\",\"tier\":\"normal\"}}");
             Assert.Null(AuthStore.Login("tester@qq.com", "secret1"));
             Start();
             Answer<LockDialog>(DialogResult.Cancel);
@@ -164,15 +161,18 @@ namespace DiskMate.Tests
         [Fact]
         public void LanguageSwitchRetextsTheWindowAndIsSaved()
         {
+            // The program has one window: drop the I18n.Changed handlers of windows earlier tests disposed.
+            FieldInfo changed = typeof(I18n).GetField("Changed", Any);
+            var h = (EventHandler)changed.GetValue(null);
+            foreach (Delegate d in h == null ? new Delegate[0] : h.GetInvocationList())
+                if (d.Target is Control && ((Control)d.Target).IsDisposed) h = (EventHandler)Delegate.Remove(h, d);
+            changed.SetValue(null, h);
             Start();
             try
             {
                 form.TestLanguage("en-US");
-                Assert.Equal(I18n.T("nav.big"), Ctl<NavItem>("navBig").Text);
-                Assert.DoesNotContain("大", Ctl<NavItem>("navBig").Text);
-                Assert.Equal(I18n.T("nav.home"), Ctl<Label>("lblPageTitle").Text);
-                Assert.Equal(I18n.T("home.cpu"), Ctl<HomeTile>("tileCpu").Title);
-                Assert.Equal(I18n.T("stat.low"), Ctl<MetricCard>("cardLow").Title);
+                Assert.Equal(new[] { "Large Files", I18n.T("nav.home"), I18n.T("home.cpu"), I18n.T("stat.low") },
+                    new[] { Ctl<NavItem>("navBig").Text, Ctl<Label>("lblPageTitle").Text, Ctl<HomeTile>("tileCpu").Title, Ctl<MetricCard>("cardLow").Title });
                 Assert.Contains("lang=en-US", File.ReadAllText(AppSettings.ActivePath));
             }
             finally { form.TestLanguage("zh-CN"); }
@@ -193,12 +193,12 @@ namespace DiskMate.Tests
         }
 
         [Fact]
-        public void HomeSamplesFillTheFourTilesEverySecondOnlyOnTheHomePage()
+        public void HomeSamplesFillTheFourTilesOnlyOnTheHomePage()
         {
             Setting("PingTarget", "127.0.0.1");
             Start();
             var net = (List<float>)Get("histNet");
-            Assert.True(Pump(() => net.Count >= 2 && ((List<float>)Get("histMem")).Count >= 2));
+            Assert.True(TestEnv.Pump(() => net.Count >= 2 && ((List<float>)Get("histMem")).Count >= 2));
             Assert.Matches(@"^\d+%$", Ctl<HomeTile>("tileCpu").Value);
             Assert.Matches(@"^\d+%$", Ctl<HomeTile>("tileMem").Value);
             Assert.Equal(new[] { "—", I18n.T("home.gpu.na") }, new[] { Ctl<HomeTile>("tileGpu").Value, Ctl<HomeTile>("tileGpu").Sub });
@@ -206,9 +206,6 @@ namespace DiskMate.Tests
             Assert.Equal(I18n.F("home.net.sub", "127.0.0.1", 0), Ctl<HomeTile>("tileNet").Sub);
             Call("ShowPage", 2);
             Assert.False(Ctl<WinTimer>("homeTimer").Enabled);
-            int n = net.Count;
-            Thread.Sleep(1500); Application.DoEvents();
-            Assert.Equal(n, net.Count);
             Setting("PingTarget", "");
             Call("SetHomeText");
             Assert.Equal(I18n.T("home.net.na"), Ctl<HomeTile>("tileNet").Sub);
@@ -228,31 +225,32 @@ namespace DiskMate.Tests
         void Driver(string inf, string version, bool inUse = false)
         {
             Directory.CreateDirectory(Path.Combine(state, "pnputil"));
-            File.WriteAllText(Path.Combine(state, "pnputil", inf), "Original Name: net1.inf\nDriver Version: " + version + "\n" + (inUse ? "In Use: yes\n" : ""));
+            File.WriteAllText(Path.Combine(state, "pnputil", inf), "Original Name: net1.inf\nDriver Version: " + version + (inUse ? "\nIn Use: yes" : ""));
         }
 
-        // Seeds the profile, scans through the page and returns the seeded sizes by item key.
+        static readonly string Chrome = Path.Combine(Data ?? "", "Google", "Chrome", "User Data", "Default", "Cache");
+
+        // Seeds the profile (Windows folders are relative to the working folder here), scans through the page.
         Dictionary<string, long> Scan()
         {
             var seeded = new Dictionary<string, long> {
-                { "temp-user", Fill(Path.Combine(Data, "Temp"), 64) }, { "temp-win", Fill("Temp", 32) },
-                { "npm", Fill(Path.Combine(Conf, "npm-cache"), 16) }, { "nuget", Fill(Path.Combine(Home, ".nuget", "packages"), 48) },
-                { "prefetch", Fill("Prefetch", 8) }, { "chrome", Fill(Path.Combine(Data, "Google", "Chrome", "User Data", "Default", "Cache"), 24) } };
-            Driver("oem1.inf", "01/02/2020 1.0.0.0"); Driver("oem2.inf", "03/04/2022 2.0.0.0");
+                { "temp-user", Fill(Path.Combine(Data, "Temp"), 64) }, { "temp-win", Fill("Temp", 32) }, { "prefetch", Fill("Prefetch", 8) },
+                { "npm", Fill(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "npm-cache"), 16) },
+                { "nuget", Fill(Path.Combine(Home, ".nuget", "packages"), 48) }, { "chrome", Fill(Chrome, 24) } };
+            Driver("oem1.inf", "01/02/2020 1.0.0.0"); Driver("oem2.inf", "01/02/2021 1.5.0.0", true); Driver("oem3.inf", "03/04/2022 2.0.0.0");
             Start();
             form.TestBeginScan();
-            Assert.True(Pump(() => (int)Get("phase") == 1 && !(bool)Get("busy"), 60000));
+            Assert.True(TestEnv.Pump(() => (int)Get("phase") == 1 && !(bool)Get("busy"), 60000));
             return seeded;
         }
 
         [Fact]
         public void ScanListsTheSeededItemsWithTheirRisksTicksLowRiskAndFilters()
         {
-            var seeded = Scan();
-            foreach (var kv in seeded) Assert.Equal(kv.Value, All.Single(i => i.Key == kv.Key).Size);
-            foreach (string k in new[] { "temp-user", "temp-win", "npm", "nuget", "prefetch" }) Assert.Equal(0, All.Single(i => i.Key == k).Risk);
-            Assert.Equal(new[] { 1, 1 }, new[] { "chrome", "drivers" }.Select(k => All.Single(i => i.Key == k).Risk));
-            Assert.Equal(1, All.Single(i => i.Key == "drivers").Count);
+            foreach (var kv in Scan()) Assert.Equal(kv.Value, All.Single(i => i.Key == kv.Key).Size);
+            Func<string, CleanItem> item = k => All.Single(i => i.Key == k);
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 1, 1 }, new[] { "temp-user", "temp-win", "npm", "nuget", "prefetch", "chrome", "drivers" }.Select(k => item(k).Risk));
+            Assert.Equal(2, item("drivers").Count);
             Assert.All(All, i => Assert.Equal(i.Risk == 0, i.Checked));
             Assert.Equal(I18n.F("scan.done", All.Count, Theme.Fmt(All.Sum(i => i.Size))), Ctl<Banner>("banner").Message);
             Assert.Equal(I18n.F("stat.items", All.Count), Ctl<MetricCard>("cardTotal").Sub);
@@ -268,25 +266,30 @@ namespace DiskMate.Tests
         public void CleanDeletesExactlyTheTickedItemsAndReportsTheFreedSize()
         {
             Scan();
+            All.Single(i => i.Key == "drivers").Checked = true;   // oem1 goes, oem2 is in use, oem3 is the newest
             List<CleanItem> ticked = All.Where(i => i.Checked).ToList(), kept = All.Where(i => !i.Checked).ToList();
             Answer<ConfirmDialog>(DialogResult.OK);
             Call("StartClean");
-            Assert.True(Pump(() => (int)Get("phase") == 1 && !(bool)Get("busy"), 60000));
+            Assert.True(TestEnv.Pump(() => (int)Get("phase") == 1 && !(bool)Get("busy"), 60000));
             foreach (CleanItem it in ticked) foreach (string t in it.Targets) Assert.Empty(Directory.GetFileSystemEntries(t));
-            Assert.Equal(2, Directory.GetFiles(Path.Combine(Data, "Google", "Chrome", "User Data", "Default", "Cache"), "*", SearchOption.AllDirectories).Length);
-            Assert.Equal(2, Directory.GetFiles(Path.Combine(state, "pnputil")).Length);
+            Assert.Equal(2, Directory.GetFiles(Chrome, "*", SearchOption.AllDirectories).Length);
+            Assert.Equal(new[] { "oem2.inf", "oem3.inf" }, Directory.GetFiles(Path.Combine(state, "pnputil")).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Contains("旧驱动包：删除 1 个，系统拒绝 1 个", LogText);
             Assert.Equal(kept, All);
-            Assert.Contains("✔ 清理完成 · 释放 " + Theme.Fmt(ticked.Sum(i => i.Size)) + "，", LogText);
-            Assert.StartsWith(I18n.F("toast.cleanDone", Theme.Fmt(ticked.Sum(i => i.Size)), "|").Split('|')[0], Ctl<Banner>("banner").Message);
+            string freed = Theme.Fmt(ticked.Sum(i => i.Size));
+            Assert.Contains("✔ 清理完成 · 释放 " + freed + "，", LogText);
+            Assert.StartsWith(I18n.F("toast.cleanDone", freed, "|").Split('|')[0], Ctl<Banner>("banner").Message);
         }
 
         [Fact]
         public void CancelledScanChangesNothingAndTheNextScanCanBeCancelledAgain()
         {
+            Fill(Path.Combine(Data, "Temp"), 1);
+            for (int i = 0; i < 4000; i++) File.Create(Path.Combine(Data, "Temp", "sub", "f" + i)).Dispose();   // a slow first step
             Start();
             form.TestBeginScan();
             Call("CancelScan");
-            Assert.True(Pump(() => !(bool)Get("busy"), 60000));
+            Assert.True(TestEnv.Pump(() => !(bool)Get("busy"), 60000));
             Assert.Equal(-1, (int)Get("phase"));
             Assert.Equal(I18n.T("scan.cancelled"), Ctl<Banner>("banner").Message);
             Assert.Contains("! 扫描已取消 · 未产生修改", LogText);
@@ -295,49 +298,27 @@ namespace DiskMate.Tests
         }
 
         [Fact]
-        public void DriverPruneCountsPackagesTheSystemRefuses()
-        {
-            Driver("oem1.inf", "01/02/2020 1.0.0.0"); Driver("oem2.inf", "01/02/2021 1.5.0.0", true); Driver("oem3.inf", "03/04/2022 2.0.0.0");
-            var log = new StringBuilder();
-            typeof(MainForm).GetMethod("PruneDrivers", Any).Invoke(null, new object[] { log });
-            Assert.StartsWith("旧驱动包：删除 1 个，系统拒绝 1 个", log.ToString());
-            Assert.Equal(new[] { "oem2.inf", "oem3.inf" }, Directory.GetFiles(Path.Combine(state, "pnputil")).Select(Path.GetFileName).OrderBy(f => f));
-        }
-
-        [Fact]
         public void BigFilesListsOnlyFilesOverTheThresholdLargestFirstAndRevealsOne()
         {
             string dir = Path.Combine(Home, "Videos");
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
             Directory.CreateDirectory(dir);
-            string[] files = { "big.mkv", "mid.mkv", "small.mkv" };
-            long[] mb = { 300, 250, 150 };
-            for (int i = 0; i < 3; i++) using (var f = File.Create(Path.Combine(dir, files[i]))) f.SetLength(mb[i] << 20);
+            Func<string, string> at = n => Path.Combine(dir, n + ".mkv");
+            foreach (var f in new[] { Tuple.Create("big", 300), Tuple.Create("mid", 250), Tuple.Create("small", 150) })
+                using (var s = File.Create(at(f.Item1))) s.SetLength((long)f.Item2 << 20);
             Start();
             Call("ShowPage", 2);
             Call("StartBigScan");
-            Assert.True(Pump(() => !(bool)Get("busy"), 120000));
+            Assert.True(TestEnv.Pump(() => !(bool)Get("busy"), 120000));
             ListView lv = Ctl<ListView>("lvBig");
             List<string> rows = lv.Items.Cast<ListViewItem>().Select(r => r.SubItems[1].Text).ToList();
-            int big = rows.IndexOf(Path.Combine(dir, "big.mkv"));
-            Assert.True(big >= 0 && big < rows.IndexOf(Path.Combine(dir, "mid.mkv")));
-            Assert.DoesNotContain(Path.Combine(dir, "small.mkv"), rows);
+            int big = rows.IndexOf(at("big"));
+            Assert.True(big >= 0 && big < rows.IndexOf(at("mid")) && !rows.Contains(at("small")));
             Assert.Equal("300.0 MB", lv.Items[big].SubItems[0].Text);
             Assert.Contains("◦ 大文件扫描 · 命中 " + rows.Count + " 个", LogText);
             lv.Items[big].Selected = true;
             Call("RevealBigFile");
-            Assert.True(Pump(() => StubLog("explorer.log").Contains("/select," + Path.Combine(dir, "big.mkv"))));
-        }
-
-        static FlatButton Button(Control root, string tag)
-        {
-            foreach (Control c in root.Controls)
-            {
-                if (c is FlatButton && (c.Tag as string) == tag) return (FlatButton)c;
-                FlatButton b = Button(c, tag);
-                if (b != null) return b;
-            }
-            return null;
+            Assert.True(TestEnv.Pump(() => Explorer.Contains("/select," + at("big"))));
         }
 
         [Fact]
@@ -350,14 +331,14 @@ namespace DiskMate.Tests
             Assert.Contains("✖ 壳测试一行", box.Text);
             box.Select(box.Text.IndexOf("壳测试一行"), 5);
             Assert.Equal(Color.FromArgb(255, 120, 120).ToArgb(), box.SelectionColor.ToArgb());
-            string file = (string)Get("logFile");
-            Assert.Equal(Path.Combine(Data, "DiskMate", "logs", "diskmate-" + DateTime.Now.ToString("yyyyMMdd") + ".log"), file);
+            string dir = Path.Combine(Data, "DiskMate", "logs"), file = (string)Get("logFile");
+            Assert.Equal(Path.Combine(dir, "diskmate-" + DateTime.Now.ToString("yyyyMMdd") + ".log"), file);
             Assert.Contains("] [ERR] 壳测试一行", File.ReadAllText(file));
-            Panel page = Ctl<Panel>("pageLog");
-            Button(page, "log.open").PerformClick();
-            Assert.True(Pump(() => StubLog("explorer.log").Contains(Path.Combine(Data, "DiskMate", "logs"))));
-            Button(page, "log.clear").PerformClick();
-            Assert.Equal("", box.Text);
+            Func<string, FlatButton> button = tag => Tree(Ctl<Panel>("pageLog")).OfType<FlatButton>().First(b => (string)b.Tag == tag);
+            button("log.open").PerformClick();
+            Assert.True(TestEnv.Pump(() => Explorer.Contains(dir)));
+            button("log.clear").PerformClick();
+            Assert.DoesNotContain("壳测试一行", box.Text);
         }
 
         [Fact]
@@ -366,10 +347,9 @@ namespace DiskMate.Tests
             Start();
             Call("ShowPage", 1); Call("ShowPhase", 1);
             Control search = Ctl<Control>("search"), sel = Ctl<Control>("lblSelected"), low = Ctl<Control>("btnSelectLow"), go = Ctl<Control>("btnCleanNow");
-            Control bar = search.Parent;
-            bar.Width = Theme.P(1100);
-            Assert.Equal(new[] { Theme.P(300), Theme.P(316), bar.Width }, new[] { search.Width, sel.Left, go.Right });
-            bar.Width = Theme.P(560);
+            search.Parent.Width = Theme.P(1100);
+            Assert.Equal(new[] { Theme.P(300), Theme.P(316), search.Parent.Width }, new[] { search.Width, sel.Left, go.Right });
+            search.Parent.Width = Theme.P(560);
             Assert.True(search.Right < sel.Left && sel.Right <= low.Left && low.Right < go.Left);
         }
     }

@@ -37,6 +37,7 @@ namespace DiskMate.Tests
             if (Directory.Exists(ps)) Directory.Delete(ps, true);
             foreach (string d in new[] { "D3DSCache", "NVIDIA", "AMD" }) if (Directory.Exists(Path.Combine(Local, d))) Directory.Delete(Path.Combine(Local, d), true);
             var f = new MainForm();
+            I18n.Lang = "zh-CN";   // the texts below are checked in Chinese, whatever a saved setting says
             f.Show();
             f.TestShowPage(4);
             return f;
@@ -174,6 +175,7 @@ namespace DiskMate.Tests
         [Fact]
         public void LanguageSwitchRetextsThePage()
         {
+            string lang = I18n.Lang;
             using (var f = Open())
             {
                 try
@@ -185,7 +187,7 @@ namespace DiskMate.Tests
                     Assert.Equal("High-performance power plan", Fixes(f)[0].Title);
                     Assert.Equal("All 0", ((FlatButton[])Get(f, "gameChips"))[0].Text);
                 }
-                finally { I18n.Lang = "zh-CN"; }
+                finally { I18n.Lang = lang; }
             }
         }
 

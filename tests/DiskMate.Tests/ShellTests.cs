@@ -161,12 +161,7 @@ namespace DiskMate.Tests
         [Fact]
         public void LanguageSwitchRetextsTheWindowAndIsSaved()
         {
-            // The program has one window: drop the I18n.Changed handlers of windows earlier tests disposed.
-            FieldInfo changed = typeof(I18n).GetField("Changed", Any);
-            var h = (EventHandler)changed.GetValue(null);
-            foreach (Delegate d in h == null ? new Delegate[0] : h.GetInvocationList())
-                if (d.Target is Control && ((Control)d.Target).IsDisposed) h = (EventHandler)Delegate.Remove(h, d);
-            changed.SetValue(null, h);
+            TestEnv.ForgetDisposedForms();
             Start();
             try
             {

@@ -309,6 +309,7 @@ namespace DiskMate
                     p.BeginOutputReadLine();
                     p.BeginErrorReadLine();
                     if (!p.WaitForExit(timeoutMs)) { try { p.Kill(); } catch { } if (sink != null) sink.AppendLine("! 超时"); return -1; }
+                    p.WaitForExit();
                     code = p.ExitCode;
                 }
                 if (sink != null)

@@ -430,7 +430,7 @@ namespace DiskMate
                     p.Start();
                     p.BeginOutputReadLine();
                     p.BeginErrorReadLine();
-                    p.WaitForExit(60000);
+                    if (p.WaitForExit(60000)) { p.WaitForExit(); }
                     int code = p.HasExited ? p.ExitCode : -1;
                     ActPost(code == 0 ? "  ✔ 退出码 " + code : "  ✘ 退出码 " + code, code == 0 ? ActOutOk : ActOutWarn, false);
                     return (code == 0);

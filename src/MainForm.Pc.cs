@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Text;
@@ -172,37 +171,15 @@ namespace DiskMate
             }) { IsBackground = true }.Start();
         }
 
-        // 真执行一条命令（同 ActExec）：成功返回 true，失败把要显示的行放进 msg
+        // 真执行一条命令（Engine.Run，GBK 输出）：成功返回 true，失败把要显示的行放进 msg
         static bool PcExec(string text, List<string> msg)
         {
             int sp = text.IndexOf(' ');
-            try
-            {
-                ProcessStartInfo psi = new ProcessStartInfo((sp < 0 ? text : text.Substring(0, sp)) + ".exe", sp < 0 ? "" : text.Substring(sp + 1));
-                psi.UseShellExecute = false;
-                psi.RedirectStandardOutput = true;
-                psi.RedirectStandardError = true;
-                psi.CreateNoWindow = true;
-                psi.StandardOutputEncoding = Encoding.GetEncoding(936);
-                psi.StandardErrorEncoding = Encoding.GetEncoding(936);
-                List<string> so = new List<string>(), se = new List<string>();
-                using (Process p = new Process())
-                {
-                    p.StartInfo = psi;
-                    p.OutputDataReceived += delegate (object s, DataReceivedEventArgs e) { if (!string.IsNullOrWhiteSpace(e.Data)) lock (so) so.Add(e.Data.Trim()); };
-                    p.ErrorDataReceived += delegate (object s, DataReceivedEventArgs e) { if (!string.IsNullOrWhiteSpace(e.Data)) lock (se) se.Add(e.Data.Trim()); };
-                    p.Start();
-                    p.BeginOutputReadLine();
-                    p.BeginErrorReadLine();
-                    if (p.WaitForExit(60000)) p.WaitForExit();
-                    else try { p.Kill(); } catch { }
-                    int code = p.HasExited ? p.ExitCode : -1;
-                    if (code == 0) return true;
-                    lock (so) lock (se) msg.AddRange(se.Count > 0 ? se : so);
-                    if (msg.Count == 0) msg.Add("✘ 退出码 " + code);
-                }
-            }
-            catch (Exception ex) { msg.Add(ex.Message); }
+            StringBuilder sb = new StringBuilder();
+            int code = Engine.Run((sp < 0 ? text : text.Substring(0, sp)) + ".exe", sp < 0 ? "" : text.Substring(sp + 1), sb, Encoding.GetEncoding(936), 60000);
+            if (code == 0) return true;
+            foreach (string line in sb.ToString().Split('\n')) if (line.Trim().Length > 0) msg.Add(line.Trim());
+            if (msg.Count == 0) msg.Add("✘ 退出码 " + code);
             return false;
         }
 

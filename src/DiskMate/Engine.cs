@@ -295,7 +295,7 @@ namespace DiskMate
                 psi.RedirectStandardOutput = true;
                 psi.RedirectStandardError = true;
                 psi.CreateNoWindow = true;
-                if (enc != null) psi.StandardOutputEncoding = enc;
+                if (enc != null) { psi.StandardOutputEncoding = enc; psi.StandardErrorEncoding = enc; }
                 // 两路输出都要读：只读一路会让子进程在另一路写满管道时直接卡死。
                 var so = new StringBuilder();
                 var se = new StringBuilder();

@@ -528,6 +528,7 @@ namespace DiskMate
             txtLog.Font = Theme.Mono;
             txtLog.WordWrap = false;
             card.Controls.Add(txtLog);
+            IntPtr logHandle = txtLog.Handle;
 
             pageLog.Resize += delegate
             {

@@ -100,6 +100,7 @@ namespace DiskMate
                 startStatAll.Value = startItems.Count.ToString();
                 startStatOn.Value = on.ToString();
                 startStatOff.Value = off.ToString();
+                startStatAll.Invalidate(); startStatOn.Invalidate(); startStatOff.Invalidate();
             }
             if (startSub != null)
                 startSub.Text = "共 " + startItems.Count + " 项 · 已开启 " + on + " 项 · 已关闭 " + off + " 项；勾选后点下面的按钮执行";

@@ -321,6 +321,7 @@ namespace DiskMate.Tests
         {
             Start();
             Call("Log", "壳测试一行", LogKind.Err);
+            Click(Ctl<NavItem>("navLog"));
             RichTextBox box = form.LogBox;
             Assert.Contains("图例", box.Text);
             Assert.Contains("✖ 壳测试一行", box.Text);

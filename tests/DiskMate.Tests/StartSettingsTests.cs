@@ -86,7 +86,10 @@ namespace DiskMate.Tests
             Scan();
             Assert.Equal("已开启", Row("DmDemo").RiskLabel);
             Row("DmDemo").Selected = true;
+            bool repainted = false;
+            Ctl<PcStat>("startStatOff").Invalidated += delegate { repainted = true; };
             Call("StartDisableSelected");
+            Assert.True(repainted);
             Assert.Null(RunValue("DmDemo"));
             Assert.Equal(new[] { "HKCU|HKCU|64|" + Run + "|DmDemo|用户启动项（HKCU）|" + cmd + "|" }, Index());
             Assert.Equal("已关闭", Row("DmDemo").RiskLabel);

@@ -118,7 +118,7 @@ namespace DiskMate
                 e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 Rectangle r = new Rectangle(0, 0, Math.Max(1, actOutWrap.Width - 1), Math.Max(1, actOutWrap.Height - 1));
                 Theme.FillRound(e.Graphics, r, Theme.P(12), ActOutBg);
-                Theme.StrokeRound(e.Graphics, r, Theme.P(12), Color.FromArgb(30, HomeHistLen, 90, 140));
+                Theme.StrokeRound(e.Graphics, r, Theme.P(12), Color.FromArgb(30, 60, 90, 140));
             };
             actOut = new RichTextBox();
             actOut.BorderStyle = BorderStyle.None;

@@ -351,6 +351,7 @@ namespace DiskMate
                     if (EmptyWorkingSet(p.Handle)) n++;
                 }
                 catch { }
+                finally { p.Dispose(); }
             }
             return string.Format(GT("已整理 {0} 个进程", "已整理 {0} 個處理程序", "Trimmed {0} processes"), n);
         }

@@ -187,6 +187,19 @@ namespace DiskMate
                 }
                 catch { gpuState = -1; return; }
             }
+            else
+            {
+                // 之后开始用显卡的进程会新增引擎实例：每次补上新的，去掉已退出的
+                try
+                {
+                    string[] names = new PerformanceCounterCategory("GPU Engine").GetInstanceNames();
+                    foreach (PerformanceCounter c in gpuLoad.FindAll(x => Array.IndexOf(names, x.InstanceName) < 0)) { gpuLoad.Remove(c); c.Dispose(); }
+                    foreach (string inst in names)
+                        if (inst.IndexOf("engtype_3D", StringComparison.OrdinalIgnoreCase) >= 0 && !gpuLoad.Exists(x => x.InstanceName == inst))
+                            gpuLoad.Add(new PerformanceCounter("GPU Engine", "Utilization Percentage", inst));
+                }
+                catch { }
+            }
             float sum = 0;
             foreach (PerformanceCounter c in gpuLoad) { try { sum += c.NextValue(); } catch { } }
             load = Math.Min(100f, sum);

@@ -120,9 +120,12 @@ namespace DiskMate
                 {
                     p.StartInfo = si;
                     p.Start();
-                    string o = p.StandardOutput.ReadToEnd();
+                    p.BeginErrorReadLine();
+                    // 边等边读：超时后结束进程，输出随之读完
+                    var read = p.StandardOutput.ReadToEndAsync();
                     if (!p.WaitForExit(timeoutMs))
                         try { p.Kill(); } catch { }
+                    string o = read.Result;
                     return (o == null ? "" : o).Trim();
                 }
             }
@@ -150,7 +153,11 @@ namespace DiskMate
             if (pendingLog.Count == 0) return;
             KeyValuePair<LogKind, string>[] buf = pendingLog.ToArray();
             pendingLog.Clear();
-            foreach (KeyValuePair<LogKind, string> e in buf) Log(e.Value, e.Key);
+            // 这些行记下时已落过盘，冲进日志框时不再写一遍
+            string file = logFile;
+            logFile = null;
+            try { foreach (KeyValuePair<LogKind, string> e in buf) Log(e.Value, e.Key); }
+            finally { logFile = file; }
         }
 
         // 给每种动静一个固定角标 + 固定颜色，grep 的日志文件能直接按 [标记] 过滤
@@ -487,6 +494,7 @@ namespace DiskMate
             si.RedirectStandardError = true;
             try { si.StandardOutputEncoding = Encoding.GetEncoding(936); si.StandardErrorEncoding = Encoding.GetEncoding(936); } catch { }
 
+            if (cacheProc != null) cacheProc.Dispose();
             cacheProc = new Process();
             cacheProc.StartInfo = si;
             int ends = 0;

@@ -182,8 +182,8 @@ namespace DiskMate
                         string moved = Path.Combine(StartBackupDir, "files", DateTime.Now.ToString("HHmmssfff") + "_" + Path.GetFileName(it.FilePath));
                         string folder = Path.GetDirectoryName(it.FilePath);
                         string fileName = Path.GetFileName(it.FilePath);
-                        File.AppendAllText(StartBackupFile, "F|-|-|" + folder + "|" + fileName + "|" + it.Source + "|" + it.Command + "|" + moved + Environment.NewLine, Encoding.UTF8);
                         File.Move(it.FilePath, moved);
+                        File.AppendAllText(StartBackupFile, "F|-|-|" + folder + "|" + fileName + "|" + it.Source + "|" + it.Command + "|" + moved + Environment.NewLine, Encoding.UTF8);
                         done++;
                     }
                     else

@@ -128,7 +128,7 @@ namespace DiskMate
 
         private void LayoutMode()
         {
-            foreach (Control c in formHost.Controls) c.Dispose();
+            for (int i = formHost.Controls.Count - 1; i >= 0; i--) formHost.Controls[i].Dispose();
             formHost.Controls.Clear();
             fMail = fPass = fPass2 = fNick = fLic = null;
             msg.Clear();
@@ -350,6 +350,7 @@ namespace DiskMate
                     g.DrawArc(ring, Theme.P(-10), Theme.P(390), Theme.P(110), Theme.P(110), 200, 140);
                 }
                 g.Clip = old;
+                old.Dispose();
             }
 
             int mark = Theme.P(56);

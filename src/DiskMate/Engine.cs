@@ -260,7 +260,7 @@ namespace DiskMate
                 try
                 {
                     File.SetAttributes(f, FileAttributes.Normal);
-                    DropFile(f);
+                    File.Delete(f);   // 回收站里的残留直接删，不再移回回收站
                 }
                 catch { if (log != null) log.AppendLine("    占用中跳过：" + Path.GetFileName(f)); }
             }
@@ -279,7 +279,7 @@ namespace DiskMate
                         }
                     }
                     catch { }
-                    DropDir(s, true);
+                    Directory.Delete(s, true);
                 }
                 catch { if (log != null) log.AppendLine("    占用中跳过：" + Path.GetFileName(s)); }
             }
@@ -337,6 +337,7 @@ namespace DiskMate
                 if (enc != null) psi.StandardOutputEncoding = enc;
                 using (var p = Process.Start(psi))
                 {
+                    p.BeginErrorReadLine();   // 标准错误也要读走，否则写满管道会卡住子进程
                     var s = p.StandardOutput.ReadToEnd();
                     p.WaitForExit(120000);
                     return s;

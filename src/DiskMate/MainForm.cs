@@ -431,6 +431,7 @@ namespace DiskMate
                     p.BeginOutputReadLine();
                     p.BeginErrorReadLine();
                     if (p.WaitForExit(60000)) { p.WaitForExit(); }
+                    else { try { p.Kill(); } catch { } }
                     int code = p.HasExited ? p.ExitCode : -1;
                     ActPost(code == 0 ? "  ✔ 退出码 " + code : "  ✘ 退出码 " + code, code == 0 ? ActOutOk : ActOutWarn, false);
                     return (code == 0);

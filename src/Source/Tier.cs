@@ -294,7 +294,7 @@ namespace DiskMate
 
                 int bw = Math.Max(6, r.Height * 9 / 10);
                 float sw = shine - (float)Math.Floor(shine);
-                int sx = -bw + (int)((r.Width + bw * 2) * sw);
+                int sx = r.X - bw + (int)((r.Width + bw * 2) * sw);
                 using (LinearGradientBrush sweep = new LinearGradientBrush(
                     new Rectangle(sx, r.Y, Math.Max(4, bw), r.Height),
                     Color.White, Color.White,

@@ -43,7 +43,7 @@ namespace DiskMate
             ver.ForeColor = Theme.TextSub;
             ver.Font = Theme.Small;
             ver.Text = I18n.F("update.currentTo",
-                "1.0.2", info.Version);
+                AppInfo.Version, info.Version);
             Controls.Add(ver);
 
             Label lblNotes = new Label();

@@ -49,7 +49,7 @@ namespace DiskMate {
                     try {
                         foreach (string d in Directory.EnumerateDirectories(local)) {
                             string n = Path.GetFileName(d).ToLowerInvariant();
-                            if (n.IndexOf("updater") >= 0 || n.IndexOf("update") >= 0) dirs.Add(d);
+                            if (n.EndsWith("-updater")) dirs.Add(d);   // 只认「应用名-updater」下载目录，名字带 update 的应用本体不碰
                         }
                     } catch { }
                     dirs.Add(Path.Combine(local, "Ollama", "updates"));

@@ -169,7 +169,7 @@ namespace DiskMate
                         else lines.Add(line);
                     }
             }
-            catch { }
+            catch { return; }   // 没读全就不写，免得冲掉文件里其余的行
             foreach (var kv in own)
                 if (!done.Contains(kv.Key)) lines.Add(kv.Key + "=" + kv.Value);
             TrySaveRaw(string.Join(Environment.NewLine, lines.ToArray()) + Environment.NewLine);
@@ -205,10 +205,11 @@ namespace DiskMate
                 string oldFiles = Path.Combine(from, "files") + Path.DirectorySeparatorChar;
                 string newFiles = Path.Combine(to, "files") + Path.DirectorySeparatorChar;
                 Directory.CreateDirectory(newFiles);
+                var moved = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 if (Directory.Exists(oldFiles))
                     foreach (string f in Directory.GetFiles(oldFiles))
                     {
-                        try { File.Move(f, Path.Combine(newFiles, Path.GetFileName(f))); } catch { }
+                        try { File.Move(f, Path.Combine(newFiles, Path.GetFileName(f))); moved.Add(Path.GetFileName(f)); } catch { }
                     }
                 string oldIndex = Path.Combine(from, "index.txt");
                 if (!File.Exists(oldIndex)) return;
@@ -216,7 +217,8 @@ namespace DiskMate
                 foreach (string ln in File.ReadAllLines(oldIndex, Encoding.UTF8))
                 {
                     int bar = ln.LastIndexOf('|');
-                    if (bar >= 0 && ln.Substring(bar + 1).StartsWith(oldFiles, StringComparison.OrdinalIgnoreCase))
+                    // 没搬走的文件（占用、重名）记录仍指向旧目录
+                    if (bar >= 0 && ln.Substring(bar + 1).StartsWith(oldFiles, StringComparison.OrdinalIgnoreCase) && moved.Contains(ln.Substring(bar + 1 + oldFiles.Length)))
                         rows.Add(ln.Substring(0, bar + 1) + newFiles + ln.Substring(bar + 1 + oldFiles.Length));
                     else rows.Add(ln);
                 }

@@ -231,7 +231,9 @@ namespace DiskMate.Tests
             var seeded = new Dictionary<string, long> {
                 { "temp-user", Fill(Path.Combine(Data, "Temp"), 64) }, { "temp-win", Fill("Temp", 32) }, { "prefetch", Fill("Prefetch", 8) },
                 { "npm", Fill(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "npm-cache"), 16) },
-                { "nuget", Fill(Path.Combine(Home, ".nuget", "packages"), 48) }, { "chrome", Fill(Chrome, 24) } };
+                { "nuget", Fill(Path.Combine(Home, ".nuget", "packages"), 48) }, { "chrome", Fill(Chrome, 24) },
+                { "updaters", Fill(Path.Combine(Data, "myapp-updater"), 4) } };
+            Fill(Path.Combine(Data, "NoteUpdateTool"), 8);   // an app whose name holds "update": not a leftover
             Driver("oem1.inf", "01/02/2020 1.0.0.0"); Driver("oem2.inf", "01/02/2021 1.5.0.0", true); Driver("oem3.inf", "03/04/2022 2.0.0.0");
             Start();
             form.TestBeginScan();
@@ -274,6 +276,14 @@ namespace DiskMate.Tests
             string freed = Theme.Fmt(ticked.Sum(i => i.Size));
             Assert.Contains("✔ 清理完成 · 释放 " + freed + "，", LogText);
             Assert.StartsWith(I18n.F("toast.cleanDone", freed, "|").Split('|')[0], Ctl<Banner>("banner").Message);
+        }
+
+        [Fact]
+        public void CaptureReadsTheOutputOfAToolThatFloodsStandardError()
+        {
+            var run = System.Threading.Tasks.Task.Run(() => Engine.Capture("sh", "-c \"head -c 300000 /dev/zero >&2; echo done\"", null));
+            Assert.True(run.Wait(20000));
+            Assert.Equal("done", run.Result.Trim());
         }
 
         [Fact]

@@ -268,15 +268,20 @@ namespace DiskMate.Tests
             string moved = Path.Combine(from, "files", "1_a.lnk");
             Directory.CreateDirectory(Path.GetDirectoryName(moved));
             File.WriteAllText(moved, "a");
+            string clash = Path.Combine(from, "files", "2_b.lnk"), clashRow = "F|-|-|/x|b.lnk|用户启动文件夹|/x/b.lnk|" + clash;
+            File.WriteAllText(clash, "b");
+            Directory.CreateDirectory(Path.Combine(to, "files"));
+            File.WriteAllText(Path.Combine(to, "files", "2_b.lnk"), "other");   // cannot be moved: its row keeps the old path
             string reg = "HKCU|HKCU|64|" + Run + "|A|用户启动项（HKCU）|a.exe|";
-            File.WriteAllLines(Path.Combine(from, "index.txt"), new[] { reg, "F|-|-|/x|a.lnk|用户启动文件夹|/x/a.lnk|" + moved });
+            File.WriteAllLines(Path.Combine(from, "index.txt"), new[] { reg, "F|-|-|/x|a.lnk|用户启动文件夹|/x/a.lnk|" + moved, clashRow });
             AppSettings.BackupDir = from;
             form.TestShowPage(30);
             WithDialog("PcConfirm", d => { d.DialogResult = DialogResult.OK; }, () => Call("ResetAllSettings"));
             Assert.Equal(to, AppSettings.BackupDir);
             Assert.Equal(to, Ctl<Label>("setPath").Text);
-            Assert.Equal(new[] { reg, "F|-|-|/x|a.lnk|用户启动文件夹|/x/a.lnk|" + Path.Combine(to, "files", "1_a.lnk") }, Index());
+            Assert.Equal(new[] { reg, "F|-|-|/x|a.lnk|用户启动文件夹|/x/a.lnk|" + Path.Combine(to, "files", "1_a.lnk"), clashRow }, Index());
             Assert.Equal("a", File.ReadAllText(Path.Combine(to, "files", "1_a.lnk")));
+            Assert.Equal("b", File.ReadAllText(clash));
             Assert.False(File.Exists(Path.Combine(from, "index.txt")));
         }
 

@@ -28,7 +28,8 @@ namespace DiskMate
             int x = Theme.P(96);
             if (lblPageTitle != null)
             {
-                int tw = Theme.MeasurePx(lblPageTitle.CreateGraphics(), lblPageTitle.Text, lblPageTitle.Font);
+                int tw;
+                using (Graphics g = lblPageTitle.CreateGraphics()) tw = Theme.MeasurePx(g, lblPageTitle.Text, lblPageTitle.Font);
                 x = Math.Max(Theme.P(96), Theme.P(94) + tw + Theme.P(22));
                 lblPageTitle.Width = x - Theme.P(94);
             }
@@ -293,6 +294,7 @@ namespace DiskMate
                 item.Click += (s, ev) => { if (!string.Equals(c, I18n.Lang, StringComparison.OrdinalIgnoreCase)) { I18n.Set(c); ShowBanner(BannerKind.Info, I18n.T("toast.lang"), 4); } };
                 menu.Items.Add(item);
             }
+            menu.Closed += (s, ev) => BeginInvoke(new Action(menu.Dispose));   // 点选处理完再释放
             menu.Show(btnLang, new Point(Theme.P(0), btnLang.Height + Theme.P(4)));
         }
 

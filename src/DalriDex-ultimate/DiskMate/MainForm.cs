@@ -396,7 +396,7 @@ namespace DiskMate
         {
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
             Theme.FillRound(e.Graphics, new Rectangle(0, 0, Math.Max(1, pcOutWrap.Width - 1), Math.Max(1, pcOutWrap.Height - 1)), Theme.P(12), OutBg);
-            Theme.StrokeRound(e.Graphics, new Rectangle(0, 0, Math.Max(1, pcOutWrap.Width - 1), Math.Max(1, pcOutWrap.Height - 1)), Theme.P(12), Color.FromArgb(30, HomeHistLen, 90, 140));
+            Theme.StrokeRound(e.Graphics, new Rectangle(0, 0, Math.Max(1, pcOutWrap.Width - 1), Math.Max(1, pcOutWrap.Height - 1)), Theme.P(12), Color.FromArgb(30, 60, 90, 140));
         }
 
         // ------ 版式：所有状态都排在同一张卡片上 ------

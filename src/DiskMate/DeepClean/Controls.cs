@@ -79,6 +79,11 @@ namespace DiskMate
             timer.Tick += (s, e) => { spin += 3.2; eased += (value - eased) * 0.18; if (Math.Abs(value - eased) < .002) eased = value; Invalidate(); };
             VisibleChanged += (s, e) => timer.Enabled = Visible;
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) timer.Dispose();
+            base.Dispose(disposing);
+        }
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;

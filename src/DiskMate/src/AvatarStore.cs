@@ -30,7 +30,7 @@ namespace DiskMate
             }
         }
 
-        // 依次查找三个候选目录里已有的头像文件，都没有时返回文档目录下的路径。
+        // 依次查找三个候选目录里已有的头像文件（后面的更新时取后面的），都没有时返回文档目录下的路径。
         public static string FilePath
         {
             get
@@ -40,22 +40,27 @@ namespace DiskMate
                     return chosen;
                 }
                 string doc = Path.Combine(Dir, "TZ网维系统-avatar.png");
-                if (File.Exists(doc))
+                string local = Path.Combine(AltDir, "avatar.png");
+                string data = Path.Combine(DataDir, "avatar.png");
+                if (File.Exists(doc) && !Newer(local, doc) && !Newer(data, doc))
                 {
                     return doc;
                 }
-                string local = Path.Combine(AltDir, "avatar.png");
-                if (File.Exists(local))
+                if (File.Exists(local) && !Newer(data, local))
                 {
                     return local;
                 }
-                string data = Path.Combine(DataDir, "avatar.png");
                 if (File.Exists(data))
                 {
                     return data;
                 }
                 return doc;
             }
+        }
+
+        private static bool Newer(string a, string b)
+        {
+            return File.Exists(a) && File.GetLastWriteTimeUtc(a) > File.GetLastWriteTimeUtc(b);
         }
 
         // 用于「打开保存文件夹」按钮，先看实际存到哪了。
@@ -206,7 +211,8 @@ namespace DiskMate
             }
         }
 
-        public static void Clear()
+        // 删不掉时返回 false，缓存照旧。
+        public static bool Clear()
         {
             try
             {
@@ -217,9 +223,11 @@ namespace DiskMate
             }
             catch
             {
+                return false;
             }
             loaded = false;
             cached = null;
+            return true;
         }
 
         // 画到一个圆角矩形里，alpha 控制不透明度。

@@ -152,6 +152,15 @@ namespace DiskMate
             hide.Interval = Math.Max(1000, seconds * 1000);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && hide != null)
+            {
+                hide.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         public void DismissNow()
         {
             if (hide != null)

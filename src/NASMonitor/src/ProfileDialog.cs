@@ -21,6 +21,7 @@ namespace DiskMate
         private FlatButton btnClose;
         private Timer fade;
         private Timer shakeTimer;
+        private int shakeOrigin;
         private Timer closeTimer;
         private float fadeIn;
 
@@ -208,8 +209,10 @@ namespace DiskMate
 
         private void Shake()
         {
+            // 上一次还在抖时 Left 已偏移，沿用第一次记下的原位
+            if (shakeTimer == null || !shakeTimer.Enabled) shakeOrigin = Left;
             if (shakeTimer != null) shakeTimer.Stop();
-            int origin = Left;
+            int origin = shakeOrigin;
             int[] offs = { -7, 6, -5, 4, -3, 2, 0 };
             int i = 0;
             shakeTimer = new Timer();

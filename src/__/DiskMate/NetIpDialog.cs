@@ -88,6 +88,7 @@ namespace DiskMate
                 if (adapters == null) return;
                 rowIp.Kind = NetStatus.T.Bad;
                 rowIp.Text = NetTools.NT("没有找到可配置的网卡，检查一下网线或无线开关。", "沒有找到可設定的網卡，檢查一下網路線或無線開關。", "No configurable adapter. Check the cable or Wi-Fi switch.");
+                btnAdapter.Text = NetTools.NT("没有找到网卡", "沒有找到網卡", "No adapter found");
                 return;
             }
             btnAdapter.Text = a.Name + "     ·     " + NetTools.NT("点这里换网卡", "點這裡換網卡", "click to switch");

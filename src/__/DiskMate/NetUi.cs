@@ -32,6 +32,11 @@ namespace DiskMate
             base.OnVisibleChanged(e);
             if (anim == null) return; if (Visible) anim.Start(); else anim.Stop();
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && anim != null) { anim.Dispose(); anim = null; }
+            base.Dispose(disposing);
+        }
         protected override void OnMouseMove(MouseEventArgs e)
         {
             bool h = closeRect.Contains(e.Location);
@@ -73,7 +78,7 @@ namespace DiskMate
                     Point[] pts = { new Point(x, 0), new Point(x + Theme.P(96), 0), new Point(x + Theme.P(40), Height), new Point(x - Theme.P(56), Height) };
                     g.FillPolygon(s, pts);
                 }
-                g.Clip = old; clip.Dispose();
+                g.Clip = old; clip.Dispose(); old.Dispose();
             }
 
             Rectangle iconR = new Rectangle(Theme.P(26), Theme.P(28), Theme.P(48), Theme.P(48));
@@ -260,6 +265,11 @@ namespace DiskMate
             anim = new Timer { Interval = 70 };
             anim.Tick += delegate { phase += 0.16f; if (phase > 6.283f) phase -= 6.283f; Invalidate(); };
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) anim.Dispose();
+            base.Dispose(disposing);
+        }
         private Color Accent { get { switch (kind)
             {
                 case T.Ok: return Theme.Low;
@@ -319,7 +329,7 @@ namespace DiskMate
             int pad = selected ? 2 : hover ? 2 : 1;
             Rectangle r = new Rectangle(0, pad, Math.Max(1, Width - 1), Math.Max(1, Height - 1 - pad * 2));
             if (hover && !selected) Theme.FillRound(g, new Rectangle(r.X, r.Y + Theme.P(3), r.Width, r.Height), Theme.P(12), Color.FromArgb(14, 30, 60, 120));
-            Color bg = selected ? Theme.PrimarySoft : (hover ? Color.FromArgb(250, 251, 255) : Theme.Surface);
+            Color bg = selected ? Theme.PrimarySoft : (hover ? (Theme.Dark ? Theme.SurfaceAlt : Color.FromArgb(250, 251, 255)) : Theme.Surface);
             Theme.FillRound(g, r, Theme.P(12), bg);
             using (Pen p = new Pen(selected ? Theme.Primary : (hover ? Theme.BorderStrong : Theme.Border), selected ? Math.Max(1.6f, Theme.PF(1.6f)) : 1))
             using (GraphicsPath gp = Theme.Round(r, Theme.P(12))) g.DrawPath(p, gp);

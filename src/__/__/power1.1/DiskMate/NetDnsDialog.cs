@@ -406,7 +406,7 @@ namespace DiskMate
                 try { read = NetTools.Read(true); } catch { }
                 Push(() =>
                 {
-                    adapters = read;
+                    if (read != null) adapters = read;   // 重读失败时保留上一份网卡列表
                     BindAdapter();
                 });
             });

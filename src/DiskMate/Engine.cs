@@ -338,9 +338,9 @@ namespace DiskMate
                 using (var p = Process.Start(psi))
                 {
                     p.BeginErrorReadLine();   // 标准错误也要读走，否则写满管道会卡住子进程
-                    var s = p.StandardOutput.ReadToEnd();
-                    p.WaitForExit(120000);
-                    return s;
+                    var read = p.StandardOutput.ReadToEndAsync();
+                    if (!p.WaitForExit(120000)) try { p.Kill(); } catch { }
+                    return read.Result;
                 }
             }
             catch { return ""; }

@@ -32,7 +32,7 @@ namespace DiskMate.Tests
             if (form != null && !form.IsDisposed)
             {
                 TestEnv.Pump(() => !(bool)Get("busy"), 60000);
-                Ctl<Banner>("banner").DismissNow();   // its timer outlives the window
+                Ctl<Banner>("banner").DismissNow();   // no auto-hide tick while the window goes
                 Set("exiting", true); form.Close(); form.Dispose();
             }
             if (server != null) server.Close();

@@ -81,8 +81,8 @@ namespace DiskMate
         }
         protected override void Dispose(bool disposing)
         {
+            base.Dispose(disposing);   // 先移出父控件（可能再触发 VisibleChanged），再停掉计时器
             if (disposing) timer.Dispose();
-            base.Dispose(disposing);
         }
         protected override void OnPaint(PaintEventArgs e)
         {

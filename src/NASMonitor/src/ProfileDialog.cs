@@ -121,6 +121,17 @@ namespace DiskMate
             return f;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                fade.Dispose();
+                if (shakeTimer != null) shakeTimer.Dispose();
+                if (closeTimer != null) closeTimer.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
@@ -211,7 +222,7 @@ namespace DiskMate
         {
             // 上一次还在抖时 Left 已偏移，沿用第一次记下的原位
             if (shakeTimer == null || !shakeTimer.Enabled) shakeOrigin = Left;
-            if (shakeTimer != null) shakeTimer.Stop();
+            if (shakeTimer != null) shakeTimer.Dispose();
             int origin = shakeOrigin;
             int[] offs = { -7, 6, -5, 4, -3, 2, 0 };
             int i = 0;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DiskMate.Tests
 {
-    // Shared controls (src/UI/ItemList.cs, NetUi.cs PcSeg): scroll sources, the flat bar, the check box, N-item segments.
+    // Shared controls (src/ItemList.cs, src/NetUi.cs PcSeg): scroll sources, the flat bar, the check box, N-item segments.
     public class ControlsTests : IDisposable
     {
         readonly Form form = new Form { ClientSize = new Size(400, 300) };

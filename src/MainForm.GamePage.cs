@@ -37,7 +37,7 @@ namespace DiskMate
             gameGateIntroCard = new CardPanel { Radius = Theme.P(18) };
             gameGateIntro.Controls.Add(gameGateIntroCard);
 
-            gateBadge = new GameHeroBadge { Location = new Point((Theme.P(700) - Theme.P(HomeHistLen)) / 2, Theme.P(34)) };
+            gateBadge = new GameHeroBadge { Location = new Point((Theme.P(700) - Theme.P(60)) / 2, Theme.P(34)) };
             gameGateIntroCard.Controls.Add(gateBadge);
 
             lblGateTitle = new Label

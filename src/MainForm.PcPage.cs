@@ -269,7 +269,7 @@ namespace DiskMate
                 row.Visible = show;
                 if (show)
                 {
-                    row.SetBounds(0, y + pcScroll.AutoScrollPosition.Y, w, Theme.P(HomeHistLen));
+                    row.SetBounds(0, y + pcScroll.AutoScrollPosition.Y, w, Theme.P(60));
                     y += Theme.P(68);
                 }
             }
@@ -477,14 +477,14 @@ namespace DiskMate
                 btnPcStd.SetBounds(tx - Theme.P(68), sy, Theme.P(62), Theme.P(28));
                 btnPcLite.SetBounds(tx - Theme.P(136), sy, Theme.P(62), Theme.P(28));
             }
-            if (pcTierLabel != null) pcTierLabel.SetBounds(tx - Theme.P(136) - Theme.P(8) - Theme.P(HomeHistLen), sy, Theme.P(HomeHistLen), Theme.P(28));
+            if (pcTierLabel != null) pcTierLabel.SetBounds(tx - Theme.P(136) - Theme.P(8) - Theme.P(60), sy, Theme.P(60), Theme.P(28));
 
             if (pcScroll != null)
             {
                 pcScroll.SetBounds(Theme.P(20), Theme.P(162), cw - Theme.P(40), Math.Min(Math.Max(Theme.P(140), ch - Theme.P(162) - Theme.P(80)), Theme.P(340)));
                 PcApplyCategory();
             }
-            if (btnPcAll != null) btnPcAll.SetBounds(cw - Theme.P(24) - Theme.P(152) - Theme.P(12) - Theme.P(104) - Theme.P(12) - Theme.P(84), ch - Theme.P(HomeHistLen), Theme.P(84), Theme.P(40));
+            if (btnPcAll != null) btnPcAll.SetBounds(cw - Theme.P(24) - Theme.P(152) - Theme.P(12) - Theme.P(104) - Theme.P(12) - Theme.P(84), ch - Theme.P(60), Theme.P(84), Theme.P(40));
             if (btnPcRun != null) btnPcRun.SetBounds(cw - Theme.P(24) - Theme.P(152), ch - Theme.P(64), Theme.P(152), Theme.P(44));
             if (btnPcRetry != null) btnPcRetry.SetBounds(cw - Theme.P(24) - Theme.P(152) - Theme.P(12) - Theme.P(104), ch - Theme.P(62), Theme.P(104), Theme.P(40));
 
@@ -494,7 +494,7 @@ namespace DiskMate
             if (pcRunSub != null) pcRunSub.SetBounds(Theme.P(86), Theme.P(52), cw - Theme.P(86) - Theme.P(140), Theme.P(20));
             if (pcRunBadge != null) pcRunBadge.SetBounds(cw - Theme.P(22) - Theme.P(104), Theme.P(34), Theme.P(104), Theme.P(24));
             if (pcOutWrap != null) pcOutWrap.SetBounds(Theme.P(20), Theme.P(88), cw - Theme.P(40), Math.Max(Theme.P(160), ch - Theme.P(88) - Theme.P(102)));
-            if (pcOut != null) pcOut.SetBounds(Theme.P(14), Theme.P(12), Math.Max(Theme.P(HomeHistLen), pcOutWrap.Width - Theme.P(28)), Math.Max(Theme.P(HomeHistLen), pcOutWrap.Height - Theme.P(24)));
+            if (pcOut != null) pcOut.SetBounds(Theme.P(14), Theme.P(12), Math.Max(Theme.P(60), pcOutWrap.Width - Theme.P(28)), Math.Max(Theme.P(60), pcOutWrap.Height - Theme.P(24)));
             if (prgRun != null) prgRun.SetBounds(Theme.P(20), ch - Theme.P(94), cw - Theme.P(40), Theme.P(8));
             if (pcRunState != null) pcRunState.SetBounds(Theme.P(20), ch - Theme.P(80), cw - Theme.P(20) - Theme.P(160), Theme.P(20));
             if (btnPcAgain != null) btnPcAgain.SetBounds(cw - Theme.P(24) - Theme.P(124), ch - Theme.P(64), Theme.P(124), Theme.P(40));

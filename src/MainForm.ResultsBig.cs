@@ -43,7 +43,7 @@ namespace DiskMate
 
             // 工具栏
             Panel bar = new Panel();
-            bar.Height = Theme.P(HomeHistLen);
+            bar.Height = Theme.P(60);
             bar.BackColor = Theme.Bg;
             pageResults.Controls.Add(bar);
 
@@ -153,7 +153,7 @@ namespace DiskMate
             {
                 int w = pageResults.Width, h = pageResults.Height;
                 stats.SetBounds(Theme.P(0), Theme.P(0), w, Theme.P(116));
-                bar.SetBounds(Theme.P(0), Theme.P(116), w, Theme.P(HomeHistLen));
+                bar.SetBounds(Theme.P(0), Theme.P(116), w, Theme.P(60));
                 body.SetBounds(Theme.P(0), Theme.P(176), w, Math.Max(Theme.P(160), h - Theme.P(176)));
             };
         }
@@ -283,14 +283,14 @@ namespace DiskMate
             int avail = detailCard.Height - Theme.P(12);
             if (btnDetToggle.Visible) avail = btnDetToggle.Top - 14;
             int sh = avail - Theme.P(14);
-            if (sh < Theme.P(HomeHistLen)) sh = Theme.P(HomeHistLen);
+            if (sh < Theme.P(60)) sh = Theme.P(60);
             detailScrollHost.SetBounds(Theme.P(22), Theme.P(14), w, sh);
             int vsb = SystemInformation.VerticalScrollBarWidth;
             detailScroll.SetBounds(0, 0, w + vsb, sh);
             int tw = Math.Max(80, w - 18);
             lblDetName.Width = tw; lblDetImpact.Width = tw; lblDetAdvice.Width = tw;
             lblDetPath.Width = tw;
-            lblDetSize.Width = Math.Max(Theme.P(HomeHistLen), tw - Theme.P(82));
+            lblDetSize.Width = Math.Max(Theme.P(60), tw - Theme.P(82));
         }
 
         // ═══════════════════════ 大文件页 ═════════════════════

@@ -21,10 +21,10 @@ namespace DiskMate
         void StartClean()
         {
             var chosen = new List<CleanItem>();
-            long total = 0; int lowN = 0, midN = 0;
-            foreach (var it in all) if (it.Checked) { chosen.Add(it); total += it.Size; if (it.Risk == 1) lowN++; else if (it.Risk == 2) midN++; }
+            long total = 0; int midN = 0, highN = 0;
+            foreach (var it in all) if (it.Checked) { chosen.Add(it); total += it.Size; if (it.Risk == 1) midN++; else if (it.Risk == 2) highN++; }
             if (chosen.Count == 0) { ShowBanner(BannerKind.Warn, I18n.T("toast.pickNone"), 6); return; }
-            if (!ConfirmDialog.ShowClean(this, chosen, total, lowN, midN)) return;
+            if (!ConfirmDialog.ShowClean(this, chosen, total, midN, highN)) return;
             busy = true; btnCleanNow.Enabled = false;
             lblWorkStep.Text = I18n.T("work.preparing"); lblWorkCount.Text = ""; progressWork.Value = 0;
             ShowPhase(3);

@@ -482,7 +482,7 @@ namespace DiskMate
                 bool internalScroll = (c is ItemList || c is ScrollPanel) && (r.Width - pa.Width <= SystemInformation.VerticalScrollBarWidth && r.Height <= pa.Height + Theme.P(2) && r.Left >= -Theme.P(2)) && !(r.Top < -Theme.P(2));
                 if (!scrolls && !internalScroll && (r.Right > pa.Width + Theme.P(2) || r.Bottom > pa.Height + Theme.P(2) || r.Left < -Theme.P(2) || r.Top < -Theme.P(2)))
                 {
-                    sb.AppendLine("  CLIP " + Name(c) + " " + r + " 超出父容器 " + pa);
+                    sb.AppendLine("  CLIP " + ControlName(c) + " " + r + " 超出父容器 " + pa);
                     issues++;
                 }
                 string text = c.Text;
@@ -492,7 +492,7 @@ namespace DiskMate
                 Size t = TextRenderer.MeasureText(text, c.Font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPadding);
                 if (t.Width > c.Width + Theme.P(2))
                 {
-                    sb.AppendLine("  TEXT " + Name(c) + " 文字需 " + t.Width + "px，控件宽 " + c.Width + "px：\"" + text + "\"");
+                    sb.AppendLine("  TEXT " + ControlName(c) + " 文字需 " + t.Width + "px，控件宽 " + c.Width + "px：\"" + text + "\"");
                     issues++;
                 }
             }
@@ -505,7 +505,7 @@ namespace DiskMate
             foreach (Control c in root.Controls) { into.Add(c); if (c.Controls.Count > 0) Collect(c, into); }
         }
 
-        static string Name(Control c)
+        static string ControlName(Control c)
         {
             string nm = c.GetType().Name;
             if (!string.IsNullOrEmpty(c.Name)) nm += "#" + c.Name;

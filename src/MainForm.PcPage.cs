@@ -303,15 +303,15 @@ namespace DiskMate
         {
             if (pcStatAll == null) return;
             int[] catc = new int[4];
-            int lo = 0, mi2 = 0, hi = 0;
+            int lo = 0, mid = 0, hi = 0;
             foreach (PcOptRow row in pcRows)
             {
-                if (row.Risk == 2) hi++; else if (row.Risk == 1) mi2++; else lo++;
+                if (row.Risk == 2) hi++; else if (row.Risk == 1) mid++; else lo++;
                 if (row.Cat >= 0 && row.Cat < 4) catc[row.Cat]++;
             }
             pcStatAll.Value = pcRows.Count.ToString();
             pcStatLow.Value = lo.ToString();
-            pcStatMid.Value = mi2.ToString();
+            pcStatMid.Value = mid.ToString();
             pcStatHigh.Value = hi.ToString();
             pcStatAll.Invalidate(); pcStatLow.Invalidate(); pcStatMid.Invalidate(); pcStatHigh.Invalidate();
             if (pcSeg != null) { pcSeg.Counts = new[] { pcRows.Count, catc[0], catc[1], catc[2], catc[3] }; pcSeg.Invalidate(); }

@@ -35,8 +35,8 @@ namespace DiskMate
         const string GameMM = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Multimedia\SystemProfile";
         const string GameSvc = @"SYSTEM\CurrentControlSet\Services";
         const string GameGpu = @"SYSTEM\CurrentControlSet\Control\GraphicsDrivers";
-        const string GameAnim1 = @"Control Panel\Desktop\WindowMetrics";
-        const string GameAnim2 = @"Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced";
+        const string GameMetricsKey = @"Control Panel\Desktop\WindowMetrics";
+        const string GameExplorerKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced";
         const string GameBarKey = @"Software\Microsoft\GameBar";
         const string GameCfgKey = @"System\GameConfigStore";
         const string GameDvrKey = @"SOFTWARE\Policies\Microsoft\Windows\GameDVR";
@@ -137,16 +137,16 @@ namespace DiskMate
         // 3 系统动画
         static bool FixAnimCheck(GameFix f)
         {
-            bool off = string.Equals(GameRegGet(Registry.CurrentUser, GameAnim1, "MinAnimate") as string, "0")
-                && GameDw(GameRegGet(Registry.CurrentUser, GameAnim2, "TaskbarAnimations"), 0);
+            bool off = string.Equals(GameRegGet(Registry.CurrentUser, GameMetricsKey, "MinAnimate") as string, "0")
+                && GameDw(GameRegGet(Registry.CurrentUser, GameExplorerKey, "TaskbarAnimations"), 0);
             f.Note = GameNow(off ? GT("关闭", "關閉", "off") : GT("开启", "開啟", "on"));
             return off;
         }
 
         static string FixAnimApply(GameFix f)
         {
-            GameRegPut(Registry.CurrentUser, GameAnim1, "MinAnimate", "0");
-            GameRegPut(Registry.CurrentUser, GameAnim2, "TaskbarAnimations", 0);
+            GameRegPut(Registry.CurrentUser, GameMetricsKey, "MinAnimate", "0");
+            GameRegPut(Registry.CurrentUser, GameExplorerKey, "TaskbarAnimations", 0);
             return GT("已关闭，注销后生效", "已關閉，登出後生效", "Turned off; applies after you sign out");
         }
 

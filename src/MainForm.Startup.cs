@@ -214,8 +214,7 @@ namespace DiskMate
         string StartBackupLine(string head, StartItem item, string backupFile)
         {
             // 备份文件一行一项，字段之间用 | 分隔；StartReadBackup 只认这一种格式
-            string kind = head == "F" ? "F" : head;
-            return kind + "|" + (item.Hklm ? "HKLM" : "HKCU") + "|" + (item.Wow64 ? "32" : "64") + "|" +
+            return head + "|" + (item.Hklm ? "HKLM" : "HKCU") + "|" + (item.Wow64 ? "32" : "64") + "|" +
                    item.KeyPath + "|" + item.Name + "|" + item.Source + "|" + item.Command + "|" + (backupFile.Length > 0 ? backupFile : item.FilePath);
         }
 

@@ -20,7 +20,7 @@ namespace DiskMate
             else if (idx == 15) { ShowPage(7); StartScanDone(); for (int i = 0; i < startRows.Count && i < 3; i++) { startRows[i].Selected = true; startRows[i].Invalidate(); } StartSyncStatus(); }
             else if (idx == 16) { ShowPage(5); PcStartScan(); for (int i = 0; pcState != 2; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); } for (int i = 0; i < pcRows.Count && i < 4; i++) { pcRows[i].Selected = true; pcRows[i].Invalidate(); } PcSyncSelection(); }
             for (int i = 0; i < 40; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-            this.Refresh();
+            Refresh();
         }
 
         // 自检：直接跑一遍「专项清理」里所有扫描项，返回扫到的项（按大小降序）。

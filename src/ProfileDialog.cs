@@ -241,7 +241,7 @@ namespace DiskMate
             shakeTimer.Start();
         }
 
-        internal static new void RenderTo(string path, int mode, bool dark)
+        internal static void RenderTo(string path, int mode, bool dark)
         {
             try
             {

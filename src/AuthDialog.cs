@@ -18,7 +18,7 @@ namespace DiskMate
         private AuthMsg msg;
         private FlatButton btnGo, btnLink, btnClose;
         private Label lblTitle, lblSub;
-        private Timer enterTimer, shakeTimer, busyTimer;
+        private Timer enterTimer, shakeTimer;
         private float enter;
         private int shakeStep, shakeBase;
         private bool busy;

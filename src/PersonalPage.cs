@@ -291,7 +291,7 @@ namespace DiskMate {
             ThreadPool.QueueUserWorkItem(delegate {
                 string err = AuthStore.Login(mail, pass);
                 try {
-                    BeginInvoke((Delegate)new MethodInvoker(() => {
+                    BeginInvoke(new MethodInvoker(() => {
                         loginBusy = false;
                         if (BtnLogin != null) { BtnLogin.Enabled = true; BtnLogin.Text = I18n.T("auth.loginBtn", "登 录"); }
                         if (!string.IsNullOrEmpty(err)) {

@@ -370,13 +370,13 @@ namespace DiskMate {
                 Color.FromArgb(alpha, Theme.TextSub),
                 new Rectangle(tx, r.Y + Theme.P(44), Math.Max(Theme.P(120), r.Right - tx - Theme.P(160)), Theme.P(18)),
                 TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
-            string providedTag = I18n.T("me.vip.cur", "当前等级");
+            string tierCaption = I18n.T("me.vip.cur", "当前等级");
             int tagH = Theme.P(20);
             float tagFont = 10.5f;
             int tagW = Tier.Width(graphics, Rank, tagH, tagFont);
             int tagX = Math.Max(Theme.P(40), r.Right - Theme.P(24) - tagW - Theme.P(8));
-            int labelW = Theme.MeasurePx(graphics, providedTag, Theme.FPx(10.5f));
-            Theme.DrawPx(graphics, providedTag, Theme.FPx(10.5f),
+            int labelW = Theme.MeasurePx(graphics, tierCaption, Theme.FPx(10.5f));
+            Theme.DrawPx(graphics, tierCaption, Theme.FPx(10.5f),
                 Color.FromArgb(alpha, Theme.TextFaint),
                 new Rectangle(tagX - labelW - Theme.P(4), r.Y + Theme.P(20), labelW + Theme.P(4), tagH),
                 TextFormatFlags.VerticalCenter);

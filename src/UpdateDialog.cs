@@ -119,7 +119,7 @@ namespace DiskMate
                 Application.DoEvents();
                 using (Bitmap bmp = new Bitmap(dlg.Width, dlg.Height))
                 {
-                    dlg.DrawToBitmap(bmp, new Rectangle(Theme.P(0), Theme.P(0), dlg.Width, dlg.Height));
+                    dlg.DrawToBitmap(bmp, new Rectangle(0, 0, dlg.Width, dlg.Height));
                     bmp.Save(path, ImageFormat.Png);
                 }
                 dlg.Close();
@@ -141,7 +141,7 @@ namespace DiskMate
             btnInstall.Invalidate();
             btnLater.Invalidate();
             bar.Visible = true;
-            bar.Value = Theme.P(0);
+            bar.Value = 0;
             lblStatus.Text = I18n.T("update.downloading0");
             Task.Factory.StartNew(delegate
             {

@@ -154,7 +154,7 @@ namespace DiskMate
                         Ui(delegate
                         {
                             bar.Value = pct / 100.0;
-                            lblStatus.Text = I18n.F("update.downloading", (object)pct, Theme.Fmt(done), Theme.Fmt(total));
+                            lblStatus.Text = I18n.F("update.downloading", pct, Theme.Fmt(done), Theme.Fmt(total));
                         });
                     }
                 }, null, out err);

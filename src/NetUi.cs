@@ -84,8 +84,8 @@ namespace DiskMate
             Rectangle iconR = new Rectangle(Theme.P(26), Theme.P(28), Theme.P(48), Theme.P(48));
             Theme.FillRound(g, iconR, Theme.P(14), Color.FromArgb(48, 255, 255, 255));
             Theme.StrokeRound(g, iconR, Theme.P(14), Color.FromArgb(70, 255, 255, 255));
-            int p10 = Theme.P(12);
-            IconPainter.Draw(g, new RectangleF(iconR.X + p10, iconR.Y + p10, iconR.Width - p10 * 2, iconR.Height - p10 * 2), Icon, Color.White);
+            int inset = Theme.P(12);
+            IconPainter.Draw(g, new RectangleF(iconR.X + inset, iconR.Y + inset, iconR.Width - inset * 2, iconR.Height - inset * 2), Icon, Color.White);
 
             Theme.DrawPx(g, Title, Theme.FPx(18, FontStyle.Bold), Color.White,
                 new Rectangle(Theme.P(88), Theme.P(24), Width - Theme.P(160), Theme.P(30)), TextFormatFlags.VerticalCenter);

@@ -333,15 +333,15 @@ namespace DiskMate
             Theme.FillRound(g, r, Theme.P(12), bg);
             using (Pen p = new Pen(selected ? Theme.Primary : (hover ? Theme.BorderStrong : Theme.Border), selected ? Math.Max(1.6f, Theme.PF(1.6f)) : 1))
             using (GraphicsPath gp = Theme.Round(r, Theme.P(12))) g.DrawPath(p, gp);
-            int p2 = Theme.P(11);
-            using (SolidBrush dot = new SolidBrush(Brand)) g.FillEllipse(dot, p2, Theme.P(13), Theme.P(8), Theme.P(8));
+            int left = Theme.P(11);
+            using (SolidBrush dot = new SolidBrush(Brand)) g.FillEllipse(dot, left, Theme.P(13), Theme.P(8), Theme.P(8));
             if (selected) IconPainter.Draw(g, new RectangleF(Width - Theme.P(26), Theme.P(11), Theme.P(14), Theme.P(14)), "check", Theme.Primary);
             Theme.DrawPx(g, Title, Theme.FPx(11.5f, FontStyle.Bold), selected ? Theme.Primary : Theme.Text,
-                new Rectangle(p2 + Theme.P(16), Theme.P(7), Width - p2 - Theme.P(24), Theme.P(20)), TextFormatFlags.VerticalCenter);
+                new Rectangle(left + Theme.P(16), Theme.P(7), Width - left - Theme.P(24), Theme.P(20)), TextFormatFlags.VerticalCenter);
             Theme.DrawPx(g, Ip1, Theme.FPx(10, FontStyle.Regular), Theme.TextSub,
-                new Rectangle(p2, Theme.P(27), Width - p2 - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
+                new Rectangle(left, Theme.P(27), Width - left - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
             Theme.DrawPx(g, Ip2, Theme.FPx(10, FontStyle.Regular), Theme.TextFaint,
-                new Rectangle(p2, Theme.P(43), Width - p2 - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
+                new Rectangle(left, Theme.P(43), Width - left - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace DiskMate
 
             // 当前 DNS（刷新缓存不会改它；切网卡或应用之后会更新）
             strip = new NetStatus();
-            strip.Kind = NetStatus.T.Info;
+            strip.Kind = NetStatus.State.Info;
             strip.SetBounds(Theme.P(24), Theme.P(182), Theme.P(552), Theme.P(48));
             strip.Text = NetTools.NT("正在读取当前 DNS…", "正在讀取目前 DNS…", "Reading current DNS…");
             Controls.Add(strip);
@@ -148,7 +148,7 @@ namespace DiskMate
 
             // 状态条
             status = new NetStatus();
-            status.Kind = NetStatus.T.Idle;
+            status.Kind = NetStatus.State.Idle;
             status.SetBounds(Theme.P(24), Theme.P(516), Theme.P(552), Theme.P(58));
             status.Text = NetTools.NT("正在准备…", "正在準備…", "Getting ready…");
             Controls.Add(status);
@@ -172,7 +172,7 @@ namespace DiskMate
             NetTools.Trace("[DNS] 打开 DNS 解析缓存面板");
             if (adapters != null) return;
             // 上次读到的网卡还在，直接用它往下读当前 DNS
-            if (NetTools.HasCache) { adapters = NetTools.Read(false); BindAdapter(); status.Kind = NetStatus.T.Idle;
+            if (NetTools.HasCache) { adapters = NetTools.Read(false); BindAdapter(); status.Kind = NetStatus.State.Idle;
                 status.Text = NetTools.NT("可以先点「刷新解析缓存」，或者挑一组公共 DNS。", "可以先點「清除解析快取」，或者挑一組公共 DNS。", "Flush the cache first, or pick a public resolver."); return; }
             BeginLoad();
         }
@@ -184,7 +184,7 @@ namespace DiskMate
             btnAdapter.Enabled = false;
             btnAdapter.Text = NetTools.NT("正在读取网络配置…", "正在讀取網路設定…", "Reading network config…");
             strip.Text = NetTools.NT("正在读取当前 DNS…", "正在讀取目前 DNS…", "Reading current DNS…");
-            status.Kind = NetStatus.T.Busy;
+            status.Kind = NetStatus.State.Busy;
             status.Text = NetTools.NT("正在读取网卡信息，请稍等 1-3 秒…", "正在讀取網卡資訊，請稍等 1-3 秒…", "Reading adapter info, 1-3 seconds…");
             ThreadPool.QueueUserWorkItem(delegate(object s)
             {
@@ -197,11 +197,11 @@ namespace DiskMate
                     BindAdapter();
                     if (adapters == null || adapters.Count == 0)
                     {
-                        status.Kind = NetStatus.T.Bad;
+                        status.Kind = NetStatus.State.Bad;
                         status.Text = NetTools.NT("没有找到可配置的网卡，检查一下网线或无线开关。", "沒有找到可設定的網卡，檢查一下網路線或無線開關。", "No configurable adapter. Check the cable or Wi-Fi switch.");
                         return;
                     }
-                    status.Kind = NetStatus.T.Idle;
+                    status.Kind = NetStatus.State.Idle;
                     status.Text = NetTools.NT("可以先点「刷新解析缓存」，或者挑一组公共 DNS。", "可以先點「清除解析快取」，或者挑一組公共 DNS。", "Flush the cache first, or pick a public resolver.");
                 });
             });
@@ -258,7 +258,7 @@ namespace DiskMate
             for (int i = 0; i < chips.Length; i++) chips[i].Selected = (i == id);
             inDns1.Text = Presets[id, 1];
             inDns2.Text = Presets[id, 2];
-            status.Kind = NetStatus.T.Idle;
+            status.Kind = NetStatus.State.Idle;
             status.Text = NetTools.NT(
                 "已填入 " + Presets[id, 0] + "（" + Presets[id, 1] + " / " + Presets[id, 2] + "），点「应用 DNS」生效",
                 "已填入 " + Presets[id, 0] + "（" + Presets[id, 1] + " / " + Presets[id, 2] + "），點「套用 DNS」生效",
@@ -284,7 +284,7 @@ namespace DiskMate
             btnAdapter.Enabled = !value;
             if (message != null)
             {
-                status.Kind = value ? NetStatus.T.Busy : NetStatus.T.Idle;
+                status.Kind = value ? NetStatus.State.Busy : NetStatus.State.Idle;
                 status.Text = message;
             }
         }
@@ -306,13 +306,13 @@ namespace DiskMate
                     string text = output.Trim();
                     if (text.Length == 0)
                     {
-                        status.Kind = NetStatus.T.Ok;
+                        status.Kind = NetStatus.State.Ok;
                         status.Text = NetTools.NT("DNS 缓存已清空，网页会重新解析一遍，打开速度恢复正常。", "DNS 快取已清空，網頁會重新解析一次，開啟速度恢復正常。", "DNS cache flushed. Pages resolve again from scratch.");
                         NetTools.Trace("[完成] DNS 解析缓存已刷新");
                     }
                     else
                     {
-                        status.Kind = NetStatus.T.Bad;
+                        status.Kind = NetStatus.State.Bad;
                         status.Text = text;
                     }
                 });
@@ -336,12 +336,12 @@ namespace DiskMate
                     string text = output.Trim();
                     if (text.Length == 0)
                     {
-                        status.Kind = NetStatus.T.Ok;
+                        status.Kind = NetStatus.State.Ok;
                         status.Text = NetTools.NT("已改为自动获取 DNS，并刷新了缓存。", "已改為自動取得 DNS，並清除了快取。", "DNS is automatic again and the cache was flushed.");
                     }
                     else
                     {
-                        status.Kind = NetStatus.T.Bad;
+                        status.Kind = NetStatus.State.Bad;
                         status.Text = text;
                     }
                     RefreshAdapters();
@@ -357,14 +357,14 @@ namespace DiskMate
             string d2 = inDns2.Text.Trim();
             if (!IpOk(d1))
             {
-                status.Kind = NetStatus.T.Bad;
+                status.Kind = NetStatus.State.Bad;
                 status.Text = NetTools.NT("首选 DNS 必须是一个 IPv4 地址，例如 223.5.5.5。", "慣用 DNS 必須是 IPv4 位址，例如 223.5.5.5。", "DNS 1 must be an IPv4 address, for example 223.5.5.5.");
                 return;
             }
             // 第二个可以留空；填了就得是 IP
             if (d2.Length > 0 && !IpOk(d2))
             {
-                status.Kind = NetStatus.T.Bad;
+                status.Kind = NetStatus.State.Bad;
                 status.Text = NetTools.NT("备用 DNS 格式不对，可以留空。", "其他 DNS 格式不對，可以留空。", "DNS 2 is invalid. You can leave it empty.");
                 return;
             }
@@ -381,7 +381,7 @@ namespace DiskMate
                     string text = output.Trim();
                     if (text.Length == 0)
                     {
-                        status.Kind = NetStatus.T.Ok;
+                        status.Kind = NetStatus.State.Ok;
                         status.Text = NetTools.NT(
                             "已生效：" + a.Name + " 的 DNS 换成 " + d1 + (d2.Length > 0 ? " / " + d2 : "") + "，缓存已刷新。",
                             "已生效：" + a.Name + " 的 DNS 換成 " + d1 + (d2.Length > 0 ? " / " + d2 : "") + "，快取已清除。",
@@ -389,7 +389,7 @@ namespace DiskMate
                     }
                     else
                     {
-                        status.Kind = NetStatus.T.Bad;
+                        status.Kind = NetStatus.State.Bad;
                         status.Text = text;
                     }
                     RefreshAdapters();

@@ -43,12 +43,12 @@ namespace DiskMate
             Controls.Add(btnAdapter);
 
             rowIp = new NetStatus();
-            rowIp.Kind = NetStatus.T.Info;
+            rowIp.Kind = NetStatus.State.Info;
             rowIp.SetBounds(Theme.P(24), Theme.P(182), Theme.P(552), Theme.P(48));
             Controls.Add(rowIp);
 
             rowDns = new NetStatus();
-            rowDns.Kind = NetStatus.T.Info;
+            rowDns.Kind = NetStatus.State.Info;
             rowDns.SetBounds(Theme.P(24), Theme.P(242), Theme.P(552), Theme.P(48));
             Controls.Add(rowDns);
 
@@ -86,7 +86,7 @@ namespace DiskMate
                 btnAdapter.Text = rowIp.Text = NetTools.NT("正在读取网络配置…", "正在讀取網路設定…", "Reading network config…");
                 rowDns.Text = "";
                 if (adapters == null) return;
-                rowIp.Kind = NetStatus.T.Bad;
+                rowIp.Kind = NetStatus.State.Bad;
                 rowIp.Text = NetTools.NT("没有找到可配置的网卡，检查一下网线或无线开关。", "沒有找到可設定的網卡，檢查一下網路線或無線開關。", "No configurable adapter. Check the cable or Wi-Fi switch.");
                 btnAdapter.Text = NetTools.NT("没有找到网卡", "沒有找到網卡", "No adapter found");
                 return;

@@ -243,15 +243,15 @@ namespace DiskMate
     // 状态药丸
     internal class NetStatus : Control
     {
-        public enum T { Idle, Info, Busy, Ok, Bad }
-        private T kind;
-        public T Kind
+        public enum State { Idle, Info, Busy, Ok, Bad }
+        private State kind;
+        public State Kind
         {
             get { return kind; }
             set
             {
                 kind = value;
-                if (kind == T.Busy) { if (!anim.Enabled) anim.Start(); } else anim.Stop();
+                if (kind == State.Busy) { if (!anim.Enabled) anim.Start(); } else anim.Stop();
                 Invalidate();
             }
         }
@@ -272,18 +272,18 @@ namespace DiskMate
         }
         private Color Accent { get { switch (kind)
             {
-                case T.Ok: return Theme.Low;
-                case T.Bad: return Theme.High;
-                case T.Busy: return Theme.Primary;
-                case T.Info: return Theme.Primary;
+                case State.Ok: return Theme.Low;
+                case State.Bad: return Theme.High;
+                case State.Busy: return Theme.Primary;
+                case State.Info: return Theme.Primary;
                 default: return Theme.TextFaint;
             } } }
         private Color Soft { get { switch (kind)
             {
-                case T.Ok: return Theme.LowSoft;
-                case T.Bad: return Theme.HighSoft;
-                case T.Busy: return Theme.PrimarySoft;
-                case T.Info: return Theme.PrimarySoft;
+                case State.Ok: return Theme.LowSoft;
+                case State.Bad: return Theme.HighSoft;
+                case State.Busy: return Theme.PrimarySoft;
+                case State.Info: return Theme.PrimarySoft;
                 default: return Theme.SurfaceAlt;
             } } }
         protected override void OnTextChanged(EventArgs e) { base.OnTextChanged(e); Invalidate(); }
@@ -296,10 +296,10 @@ namespace DiskMate
             int x = Theme.P(9);
             int dot = Theme.P(16);
             float glow = 0.5f;
-            if (kind == T.Busy) glow = (float)(Math.Sin(phase) * 0.5 + 0.5);
+            if (kind == State.Busy) glow = (float)(Math.Sin(phase) * 0.5 + 0.5);
             using (SolidBrush hg = new SolidBrush(Color.FromArgb((int)(60 + glow * 120), Accent))) g.FillEllipse(hg, x - Theme.P(3), (Height - dot) / 2 - Theme.P(3), dot + Theme.P(6), dot + Theme.P(6));
             using (SolidBrush c = new SolidBrush(Accent)) g.FillEllipse(c, x, (Height - dot) / 2, dot, dot);
-            Theme.DrawPx(g, Text, Font, kind == T.Idle ? Theme.TextSub : Accent, new Rectangle(x + dot + Theme.P(8), 0, Width - x - dot - Theme.P(18), Height), TextFormatFlags.VerticalCenter);
+            Theme.DrawPx(g, Text, Font, kind == State.Idle ? Theme.TextSub : Accent, new Rectangle(x + dot + Theme.P(8), 0, Width - x - dot - Theme.P(18), Height), TextFormatFlags.VerticalCenter);
         }
     }
 

@@ -191,7 +191,7 @@ namespace DiskMate.Tests
         {
             Call(d, method);
             Assert.True(TestEnv.Pump(() => !(bool)Get(d, "busy") && Get(d, "adapters") != list, 20000));
-            Assert.Equal(NetStatus.T.Ok, Status(d).Kind);
+            Assert.Equal(NetStatus.State.Ok, Status(d).Kind);
         }
 
         [Fact]
@@ -216,7 +216,7 @@ namespace DiskMate.Tests
 
                 Call(d, "DoFlush");
                 Assert.True(TestEnv.Pump(() => !(bool)Get(d, "busy")));
-                Assert.Equal(NetStatus.T.Ok, Status(d).Kind);
+                Assert.Equal(NetStatus.State.Ok, Status(d).Kind);
                 Assert.Equal(3, File.ReadAllLines(Path.Combine(state, "ipconfig.log")).Length);
             }
         }
@@ -233,7 +233,7 @@ namespace DiskMate.Tests
                     ((NetInput)Get(d, "inDns1")).Text = pair[0];
                     ((NetInput)Get(d, "inDns2")).Text = pair[1];
                     Call(d, "ApplyDns");
-                    Assert.Equal(NetStatus.T.Bad, Status(d).Kind);
+                    Assert.Equal(NetStatus.State.Bad, Status(d).Kind);
                 }
                 Assert.False(Directory.Exists(Path.Combine(state, "netsh")));
                 Call(d, "PickPreset", 2);
@@ -252,7 +252,7 @@ namespace DiskMate.Tests
                 d.Show();
                 var ip = (NetStatus)Get(d, "rowIp");
                 Assert.True(TestEnv.Pump(() => Get(d, "adapters") != null));
-                if (read.Count == 0) { Assert.Equal(NetStatus.T.Bad, ip.Kind); return; }
+                if (read.Count == 0) { Assert.Equal(NetStatus.State.Bad, ip.Kind); return; }
                 Assert.Equal("IPv4：" + read[0].Ip + " / " + read[0].Prefix, ip.Text);
                 Assert.EndsWith(read[0].DnsText, ((NetStatus)Get(d, "rowDns")).Text);
                 Assert.Contains(Log(), l => l.StartsWith("[WinIP] " + read[0].Name));

@@ -243,9 +243,9 @@ namespace DiskMate
                 GraphicsState state = graphics.Save();
                 graphics.SetClip(path);
                 // 等比放大铺满盒子，超出部分裁掉（居中铺底）。
-                float rate = (float)box.Width / img.Width;
+                float rateX = (float)box.Width / img.Width;
                 float rateY = (float)box.Height / img.Height;
-                float scale = Math.Max(rate, rateY);
+                float scale = Math.Max(rateX, rateY);
                 int w = (int)(img.Width * scale);
                 int h = (int)(img.Height * scale);
                 Rectangle dest = new Rectangle(

@@ -14,8 +14,8 @@ namespace DiskMate
     public static class UpdateService
     {
         public static bool Disabled; // when set, no update source is contacted
-        public static string ManifestUrl = "https://raw.githubusercontent.com/teldetix/DiskMate/main/version.txt";
-        public static string ReleaseApi = "https://api.github.com/repos/teldetix/DiskMate/releases/latest";
+        public static string ManifestUrl = AppInfo.ManifestUrl;
+        public static string ReleaseApi = AppInfo.ReleaseApi;
         static UpdateService()
         {
             try { ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; } catch { }

@@ -84,8 +84,8 @@ namespace DiskMate
             Rectangle iconR = new Rectangle(Theme.P(26), Theme.P(28), Theme.P(48), Theme.P(48));
             Theme.FillRound(g, iconR, Theme.P(14), Color.FromArgb(48, 255, 255, 255));
             Theme.StrokeRound(g, iconR, Theme.P(14), Color.FromArgb(70, 255, 255, 255));
-            int p10 = Theme.P(12);
-            IconPainter.Draw(g, new RectangleF(iconR.X + p10, iconR.Y + p10, iconR.Width - p10 * 2, iconR.Height - p10 * 2), Icon, Color.White);
+            int inset = Theme.P(12);
+            IconPainter.Draw(g, new RectangleF(iconR.X + inset, iconR.Y + inset, iconR.Width - inset * 2, iconR.Height - inset * 2), Icon, Color.White);
 
             Theme.DrawPx(g, Title, Theme.FPx(18, FontStyle.Bold), Color.White,
                 new Rectangle(Theme.P(88), Theme.P(24), Width - Theme.P(160), Theme.P(30)), TextFormatFlags.VerticalCenter);
@@ -243,15 +243,15 @@ namespace DiskMate
     // 状态药丸
     internal class NetStatus : Control
     {
-        public enum T { Idle, Info, Busy, Ok, Bad }
-        private T kind;
-        public T Kind
+        public enum State { Idle, Info, Busy, Ok, Bad }
+        private State kind;
+        public State Kind
         {
             get { return kind; }
             set
             {
                 kind = value;
-                if (kind == T.Busy) { if (!anim.Enabled) anim.Start(); } else anim.Stop();
+                if (kind == State.Busy) { if (!anim.Enabled) anim.Start(); } else anim.Stop();
                 Invalidate();
             }
         }
@@ -272,18 +272,18 @@ namespace DiskMate
         }
         private Color Accent { get { switch (kind)
             {
-                case T.Ok: return Theme.Low;
-                case T.Bad: return Theme.High;
-                case T.Busy: return Theme.Primary;
-                case T.Info: return Theme.Primary;
+                case State.Ok: return Theme.Low;
+                case State.Bad: return Theme.High;
+                case State.Busy: return Theme.Primary;
+                case State.Info: return Theme.Primary;
                 default: return Theme.TextFaint;
             } } }
         private Color Soft { get { switch (kind)
             {
-                case T.Ok: return Theme.LowSoft;
-                case T.Bad: return Theme.HighSoft;
-                case T.Busy: return Theme.PrimarySoft;
-                case T.Info: return Theme.PrimarySoft;
+                case State.Ok: return Theme.LowSoft;
+                case State.Bad: return Theme.HighSoft;
+                case State.Busy: return Theme.PrimarySoft;
+                case State.Info: return Theme.PrimarySoft;
                 default: return Theme.SurfaceAlt;
             } } }
         protected override void OnTextChanged(EventArgs e) { base.OnTextChanged(e); Invalidate(); }
@@ -296,10 +296,10 @@ namespace DiskMate
             int x = Theme.P(9);
             int dot = Theme.P(16);
             float glow = 0.5f;
-            if (kind == T.Busy) glow = (float)(Math.Sin(phase) * 0.5 + 0.5);
+            if (kind == State.Busy) glow = (float)(Math.Sin(phase) * 0.5 + 0.5);
             using (SolidBrush hg = new SolidBrush(Color.FromArgb((int)(60 + glow * 120), Accent))) g.FillEllipse(hg, x - Theme.P(3), (Height - dot) / 2 - Theme.P(3), dot + Theme.P(6), dot + Theme.P(6));
             using (SolidBrush c = new SolidBrush(Accent)) g.FillEllipse(c, x, (Height - dot) / 2, dot, dot);
-            Theme.DrawPx(g, Text, Font, kind == T.Idle ? Theme.TextSub : Accent, new Rectangle(x + dot + Theme.P(8), 0, Width - x - dot - Theme.P(18), Height), TextFormatFlags.VerticalCenter);
+            Theme.DrawPx(g, Text, Font, kind == State.Idle ? Theme.TextSub : Accent, new Rectangle(x + dot + Theme.P(8), 0, Width - x - dot - Theme.P(18), Height), TextFormatFlags.VerticalCenter);
         }
     }
 
@@ -333,15 +333,15 @@ namespace DiskMate
             Theme.FillRound(g, r, Theme.P(12), bg);
             using (Pen p = new Pen(selected ? Theme.Primary : (hover ? Theme.BorderStrong : Theme.Border), selected ? Math.Max(1.6f, Theme.PF(1.6f)) : 1))
             using (GraphicsPath gp = Theme.Round(r, Theme.P(12))) g.DrawPath(p, gp);
-            int p2 = Theme.P(11);
-            using (SolidBrush dot = new SolidBrush(Brand)) g.FillEllipse(dot, p2, Theme.P(13), Theme.P(8), Theme.P(8));
+            int left = Theme.P(11);
+            using (SolidBrush dot = new SolidBrush(Brand)) g.FillEllipse(dot, left, Theme.P(13), Theme.P(8), Theme.P(8));
             if (selected) IconPainter.Draw(g, new RectangleF(Width - Theme.P(26), Theme.P(11), Theme.P(14), Theme.P(14)), "check", Theme.Primary);
             Theme.DrawPx(g, Title, Theme.FPx(11.5f, FontStyle.Bold), selected ? Theme.Primary : Theme.Text,
-                new Rectangle(p2 + Theme.P(16), Theme.P(7), Width - p2 - Theme.P(24), Theme.P(20)), TextFormatFlags.VerticalCenter);
+                new Rectangle(left + Theme.P(16), Theme.P(7), Width - left - Theme.P(24), Theme.P(20)), TextFormatFlags.VerticalCenter);
             Theme.DrawPx(g, Ip1, Theme.FPx(10, FontStyle.Regular), Theme.TextSub,
-                new Rectangle(p2, Theme.P(27), Width - p2 - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
+                new Rectangle(left, Theme.P(27), Width - left - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
             Theme.DrawPx(g, Ip2, Theme.FPx(10, FontStyle.Regular), Theme.TextFaint,
-                new Rectangle(p2, Theme.P(43), Width - p2 - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
+                new Rectangle(left, Theme.P(43), Width - left - Theme.P(8), Theme.P(16)), TextFormatFlags.VerticalCenter);
         }
     }
 }

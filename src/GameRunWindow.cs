@@ -306,8 +306,8 @@ namespace DiskMate
                 {
                     g.FillRectangle(fb, new Rectangle(0, this.headH, w, this.barH));
                 }
-                float span2 = w + Theme.P(80);
-                float sx = (this.tick % 1.6f) / 1.6f * span2 - Theme.P(40);
+                float span = w + Theme.P(80);
+                float sx = (this.tick % 1.6f) / 1.6f * span - Theme.P(40);
                 using (SolidBrush shine = new SolidBrush(Color.FromArgb(70, Color.White)))
                 {
                     g.FillPolygon(shine, new PointF[] { new PointF(sx, (float)this.headH), new PointF(sx + Theme.P(22), (float)this.headH), new PointF(sx, (float)(this.headH + this.barH)) });
@@ -322,7 +322,7 @@ namespace DiskMate
             {
                 g.FillRectangle(bb, body);
             }
-            graphicsClip(g, body);
+            ClipToOutline(g, body);
             for (int i = 0; i < this.items.Count; i++)
             {
                 GameRunItem it = this.items[i];
@@ -341,7 +341,7 @@ namespace DiskMate
             PaintScrollbar(g, body);
         }
 
-        private void graphicsClip(Graphics g, Rectangle r)
+        private void ClipToOutline(Graphics g, Rectangle r)
         {
             using (GraphicsPath curve = Theme.Round(new Rectangle(0, 0, Width - 1, Height - 1), Theme.P(18)))
             {
@@ -455,8 +455,8 @@ namespace DiskMate
             int view = body.Height - this.pad * 2;
             int thumbH = Math.Max(Theme.P(30), (int)((float)view * view / content));
             int thumbY = (int)((view - thumbH) * ((float)this.scrollY / maxScroll));
-            Rectangle track = new Rectangle(body.Right - Theme.P(6), body.Y + this.pad + thumbY, Theme.P(3), thumbH);
-            Theme.FillRound(g, track, Theme.P(2), Theme.BorderStrong);
+            Rectangle thumb = new Rectangle(body.Right - Theme.P(6), body.Y + this.pad + thumbY, Theme.P(3), thumbH);
+            Theme.FillRound(g, thumb, Theme.P(2), Theme.BorderStrong);
         }
 
         private void PaintFooter(Graphics g)

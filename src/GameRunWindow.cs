@@ -143,7 +143,7 @@ namespace DiskMate
             this.elapsed = secs;
             if (total > 0)
             {
-                this.targetProg = Math.Max(this.targetProg, (float)done / (float)total);
+                this.targetProg = Math.Max(this.targetProg, (float)done / total);
             }
             Invalidate();
         }
@@ -194,7 +194,7 @@ namespace DiskMate
 
         private static Color Alpha(Color c, int a)
         {
-            return Color.FromArgb(a, (int)c.R, (int)c.G, (int)c.B);
+            return Color.FromArgb(a, c.R, c.G, c.B);
         }
 
         private static Color Mix(Color a, Color b, float t)
@@ -237,8 +237,8 @@ namespace DiskMate
             PointF[] wave = new PointF[4];
             wave[0] = new PointF(sx, 0f);
             wave[1] = new PointF(sx + Theme.P(56), 0f);
-            wave[2] = new PointF(sx + Theme.P(16), (float)this.headH);
-            wave[3] = new PointF(sx - Theme.P(40), (float)this.headH);
+            wave[2] = new PointF(sx + Theme.P(16), this.headH);
+            wave[3] = new PointF(sx - Theme.P(40), this.headH);
             using (SolidBrush w = new SolidBrush(Color.FromArgb(34, Color.White)))
             {
                 g.FillPolygon(w, wave);
@@ -310,7 +310,7 @@ namespace DiskMate
                 float sx = (this.tick % 1.6f) / 1.6f * span - Theme.P(40);
                 using (SolidBrush shine = new SolidBrush(Color.FromArgb(70, Color.White)))
                 {
-                    g.FillPolygon(shine, new PointF[] { new PointF(sx, (float)this.headH), new PointF(sx + Theme.P(22), (float)this.headH), new PointF(sx, (float)(this.headH + this.barH)) });
+                    g.FillPolygon(shine, new PointF[] { new PointF(sx, this.headH), new PointF(sx + Theme.P(22), this.headH), new PointF(sx, this.headH + this.barH) });
                 }
             }
         }

@@ -88,7 +88,7 @@ namespace DiskMate
             get
             {
                 CreateParams cp = base.CreateParams;
-                cp.ClassStyle |= 131072;
+                cp.ClassStyle |= 0x20000;
                 return cp;
             }
         }

@@ -132,8 +132,8 @@ namespace DiskMate
             Rectangle rc = new Rectangle(inset, inset, Width - inset * 2, Height - inset * 2);
             for (int layer = 3; layer >= 1; layer--)
             {
-                float g = (float)Math.Sin(tick - layer * 0.35f);
-                int alpha = (int)Math.Max(0, 16 * g);
+                float glow = (float)Math.Sin(tick - layer * 0.35f);
+                int alpha = (int)Math.Max(0, 16 * glow);
                 Theme.FillRound(G, new Rectangle(rc.X - layer * 2, rc.Y - layer * 2, rc.Width + layer * 4, rc.Height + layer * 4), Theme.P(18) + layer * 2, Color.FromArgb(alpha, Theme.Primary));
             }
             Theme.FillRoundGrad(G, rc, Theme.P(17), Color.FromArgb(96, 140, 255), Theme.PrimaryDark);

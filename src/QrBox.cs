@@ -16,7 +16,7 @@ namespace DiskMate {
             g.SmoothingMode = SmoothingMode.AntiAlias;
             g.Clear(Parent != null ? Parent.BackColor : Theme.Surface);
             if (Image == null) return;
-            using (GraphicsPath path = Theme.Round(new Rectangle(Theme.P(0), Theme.P(0), Width, Height), 10)) {
+            using (GraphicsPath path = Theme.Round(new Rectangle(0, 0, Width, Height), 10)) {
                 using (SolidBrush b = new SolidBrush(Color.White)) g.FillPath(b, path);
                 g.SetClip(path);
                 float scale = Math.Min(Width / (float)Image.Width, Height / (float)Image.Height);

@@ -10,7 +10,7 @@ namespace DiskMate {
         public int Radius = 18;
         public Color FillColor = Theme.Surface;
         public Color BorderColor = Theme.Dark ? Color.FromArgb(66, 84, 120) : Color.FromArgb(178, 196, 236);
-        public Color BorderColor2 = Theme.Border; // 非空则边缘用斜向渐变
+        public Color BorderColorEnd = Theme.Border; // 非空则边缘用斜向渐变
         public Color BackdropColor = Theme.Bg;
         public RoundSurface() {
             SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
@@ -23,8 +23,8 @@ namespace DiskMate {
             if (rc.Width < 4 || rc.Height < 4) return;
             Theme.FillRound(g, rc, Radius, FillColor);
             Rectangle inner = new Rectangle(rc.X + 1, rc.Y + 1, rc.Width - 2, rc.Height - 2);
-            if (BorderColor2.IsEmpty) Theme.StrokeRound(g, rc, Radius, BorderColor);
-            else Theme.StrokeRoundGrad(g, rc, Radius, BorderColor, BorderColor2);
+            if (BorderColorEnd.IsEmpty) Theme.StrokeRound(g, rc, Radius, BorderColor);
+            else Theme.StrokeRoundGrad(g, rc, Radius, BorderColor, BorderColorEnd);
             Theme.StrokeRound(g, inner, Math.Max(2, Radius - 1), Color.FromArgb(96, 255, 255, 255));
         }
     }

@@ -150,9 +150,9 @@ namespace DiskMate {
                 int beatPx = 6 + (int)(beat * 4);
                 Rectangle rc = new Rectangle(0, 0, Math.Max(1, Width - 1), Math.Max(1, Height - 1));
                 for (int r = 3; r >= 1; r--) {
-                    int grow2 = r * Theme.P(5);
-                    Rectangle ring = new Rectangle(rc.X - grow2, rc.Y - grow2, rc.Width + grow2 * 2, rc.Height + grow2 * 2);
-                    Theme.FillRound(g, ring, Theme.P(18) + grow2, Color.FromArgb(Math.Max(3, beatPx - r * 2), Accent));
+                    int grow = r * Theme.P(5);
+                    Rectangle ring = new Rectangle(rc.X - grow, rc.Y - grow, rc.Width + grow * 2, rc.Height + grow * 2);
+                    Theme.FillRound(g, ring, Theme.P(18) + grow, Color.FromArgb(Math.Max(3, beatPx - r * 2), Accent));
                 }
                 Theme.FillRound(g, rc, Theme.P(18), Soft);
                 using (GraphicsPath gp = Theme.Round(rc, Theme.P(18)))

@@ -51,7 +51,7 @@ namespace DiskMate
             search.Location = new Point(Theme.P(0), Theme.P(10));
             search.Size = new Size(Theme.P(300), Theme.P(38));
             Txt(search, "search.ph");
-            search.TextChanged2 += delegate { if (phase == 1) BindItems(); };
+            search.QueryChanged += delegate { if (phase == 1) BindItems(); };
             bar.Controls.Add(search);
 
             lblSelected = new Label();

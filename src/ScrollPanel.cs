@@ -33,7 +33,7 @@ namespace DiskMate {
         TextBox input;
         bool focused;
         public string Query { get { return input.Text.Trim(); } }
-        public event EventHandler TextChanged2;
+        public event EventHandler QueryChanged;
         public string Placeholder = "搜索清理项";
 
         public SearchBox() {
@@ -47,7 +47,7 @@ namespace DiskMate {
             input.Location = new Point(36, 11);
             input.Width = Width - 56;
             input.TextChanged += (s, e) => {
-                if (TextChanged2 != null) TextChanged2(this, EventArgs.Empty);
+                if (QueryChanged != null) QueryChanged(this, EventArgs.Empty);
                 Invalidate();
             };
             input.GotFocus += (s, e) => { focused = true; Invalidate(); };

@@ -34,7 +34,6 @@ namespace DiskMate
                 g.FillEllipse(b, Theme.P(10), (Height - d) / 2, d, d);
             int left = Theme.P(10) + d + Theme.P(7);
             int vw = Theme.MeasurePx(g, Value, Theme.FPx(11.5f, FontStyle.Bold));
-            int tw = Theme.MeasurePx(g, Text, Theme.FPx(10.5f, FontStyle.Regular));
             if (string.IsNullOrEmpty(Value))
             {
                 Theme.DrawPx(g, Text, Theme.FPx(10.5f, FontStyle.Regular), Theme.TextSub,

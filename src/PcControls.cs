@@ -182,7 +182,7 @@ namespace DiskMate
             Label t = new Label()
             {
                 AutoSize = false,
-                Bounds = (new Rectangle(Theme.P(88), Theme.P(30), W - Theme.P(116), Theme.P(28))),
+                Bounds = new Rectangle(Theme.P(88), Theme.P(30), W - Theme.P(116), Theme.P(28)),
                 Font = Theme.FPx(15f, FontStyle.Bold), ForeColor = Theme.Text, Text = title,
                 UseMnemonic = false
             };
@@ -190,7 +190,7 @@ namespace DiskMate
             Label b = new Label()
             {
                 AutoSize = false,
-                Bounds = (new Rectangle(Theme.P(28), Theme.P(90), W - Theme.P(56), Theme.P(96))),
+                Bounds = new Rectangle(Theme.P(28), Theme.P(90), W - Theme.P(56), Theme.P(96)),
                 ForeColor = Theme.TextSub,
                 Font = Theme.FPx(12f, FontStyle.Regular), Text = body,
                 UseMnemonic = false

@@ -54,11 +54,11 @@ namespace DiskMate
             this.gap = Theme.P(8);
             this.rowH = Theme.P(58);
             this.bodyTop = this.headH + this.barH;
-            this.SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
-            this.FormBorderStyle = FormBorderStyle.None;
-            this.StartPosition = FormStartPosition.Manual;
-            this.ShowInTaskbar = false;
-            this.BackColor = Theme.Surface;
+            SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
+            FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.Manual;
+            ShowInTaskbar = false;
+            BackColor = Theme.Surface;
             Text = "SYLAREX · 游戏优化";
             int want = this.bodyTop + this.pad * 2 + CountHeight(fixes.Count) + this.footH;
             Size = new Size(Theme.P(660), Math.Max(Theme.P(240), Math.Min(Theme.P(560), want)));

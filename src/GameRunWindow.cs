@@ -54,11 +54,11 @@ namespace DiskMate
             this.gap = Theme.P(8);
             this.rowH = Theme.P(58);
             this.bodyTop = this.headH + this.barH;
-            this.SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
-            this.FormBorderStyle = FormBorderStyle.None;
-            this.StartPosition = FormStartPosition.Manual;
-            this.ShowInTaskbar = false;
-            this.BackColor = Theme.Surface;
+            SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
+            FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.Manual;
+            ShowInTaskbar = false;
+            BackColor = Theme.Surface;
             Text = "SYLAREX · 游戏优化";
             int want = this.bodyTop + this.pad * 2 + CountHeight(fixes.Count) + this.footH;
             Size = new Size(Theme.P(660), Math.Max(Theme.P(240), Math.Min(Theme.P(560), want)));
@@ -88,7 +88,7 @@ namespace DiskMate
             get
             {
                 CreateParams cp = base.CreateParams;
-                cp.ClassStyle |= 131072;
+                cp.ClassStyle |= 0x20000;
                 return cp;
             }
         }
@@ -143,7 +143,7 @@ namespace DiskMate
             this.elapsed = secs;
             if (total > 0)
             {
-                this.targetProg = Math.Max(this.targetProg, (float)done / (float)total);
+                this.targetProg = Math.Max(this.targetProg, (float)done / total);
             }
             Invalidate();
         }
@@ -194,7 +194,7 @@ namespace DiskMate
 
         private static Color Alpha(Color c, int a)
         {
-            return Color.FromArgb(a, (int)c.R, (int)c.G, (int)c.B);
+            return Color.FromArgb(a, c.R, c.G, c.B);
         }
 
         private static Color Mix(Color a, Color b, float t)
@@ -237,8 +237,8 @@ namespace DiskMate
             PointF[] wave = new PointF[4];
             wave[0] = new PointF(sx, 0f);
             wave[1] = new PointF(sx + Theme.P(56), 0f);
-            wave[2] = new PointF(sx + Theme.P(16), (float)this.headH);
-            wave[3] = new PointF(sx - Theme.P(40), (float)this.headH);
+            wave[2] = new PointF(sx + Theme.P(16), this.headH);
+            wave[3] = new PointF(sx - Theme.P(40), this.headH);
             using (SolidBrush w = new SolidBrush(Color.FromArgb(34, Color.White)))
             {
                 g.FillPolygon(w, wave);
@@ -306,11 +306,11 @@ namespace DiskMate
                 {
                     g.FillRectangle(fb, new Rectangle(0, this.headH, w, this.barH));
                 }
-                float span2 = w + Theme.P(80);
-                float sx = (this.tick % 1.6f) / 1.6f * span2 - Theme.P(40);
+                float span = w + Theme.P(80);
+                float sx = (this.tick % 1.6f) / 1.6f * span - Theme.P(40);
                 using (SolidBrush shine = new SolidBrush(Color.FromArgb(70, Color.White)))
                 {
-                    g.FillPolygon(shine, new PointF[] { new PointF(sx, (float)this.headH), new PointF(sx + Theme.P(22), (float)this.headH), new PointF(sx, (float)(this.headH + this.barH)) });
+                    g.FillPolygon(shine, new PointF[] { new PointF(sx, this.headH), new PointF(sx + Theme.P(22), this.headH), new PointF(sx, this.headH + this.barH) });
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace DiskMate
             {
                 g.FillRectangle(bb, body);
             }
-            graphicsClip(g, body);
+            ClipToOutline(g, body);
             for (int i = 0; i < this.items.Count; i++)
             {
                 GameRunItem it = this.items[i];
@@ -341,7 +341,7 @@ namespace DiskMate
             PaintScrollbar(g, body);
         }
 
-        private void graphicsClip(Graphics g, Rectangle r)
+        private void ClipToOutline(Graphics g, Rectangle r)
         {
             using (GraphicsPath curve = Theme.Round(new Rectangle(0, 0, Width - 1, Height - 1), Theme.P(18)))
             {
@@ -455,8 +455,8 @@ namespace DiskMate
             int view = body.Height - this.pad * 2;
             int thumbH = Math.Max(Theme.P(30), (int)((float)view * view / content));
             int thumbY = (int)((view - thumbH) * ((float)this.scrollY / maxScroll));
-            Rectangle track = new Rectangle(body.Right - Theme.P(6), body.Y + this.pad + thumbY, Theme.P(3), thumbH);
-            Theme.FillRound(g, track, Theme.P(2), Theme.BorderStrong);
+            Rectangle thumb = new Rectangle(body.Right - Theme.P(6), body.Y + this.pad + thumbY, Theme.P(3), thumbH);
+            Theme.FillRound(g, thumb, Theme.P(2), Theme.BorderStrong);
         }
 
         private void PaintFooter(Graphics g)

@@ -34,7 +34,6 @@ namespace DiskMate
                 g.FillEllipse(b, Theme.P(10), (Height - d) / 2, d, d);
             int left = Theme.P(10) + d + Theme.P(7);
             int vw = Theme.MeasurePx(g, Value, Theme.FPx(11.5f, FontStyle.Bold));
-            int tw = Theme.MeasurePx(g, Text, Theme.FPx(10.5f, FontStyle.Regular));
             if (string.IsNullOrEmpty(Value))
             {
                 Theme.DrawPx(g, Text, Theme.FPx(10.5f, FontStyle.Regular), Theme.TextSub,
@@ -183,7 +182,7 @@ namespace DiskMate
             Label t = new Label()
             {
                 AutoSize = false,
-                Bounds = (new Rectangle(Theme.P(88), Theme.P(30), W - Theme.P(116), Theme.P(28))),
+                Bounds = new Rectangle(Theme.P(88), Theme.P(30), W - Theme.P(116), Theme.P(28)),
                 Font = Theme.FPx(15f, FontStyle.Bold), ForeColor = Theme.Text, Text = title,
                 UseMnemonic = false
             };
@@ -191,7 +190,7 @@ namespace DiskMate
             Label b = new Label()
             {
                 AutoSize = false,
-                Bounds = (new Rectangle(Theme.P(28), Theme.P(90), W - Theme.P(56), Theme.P(96))),
+                Bounds = new Rectangle(Theme.P(28), Theme.P(90), W - Theme.P(56), Theme.P(96)),
                 ForeColor = Theme.TextSub,
                 Font = Theme.FPx(12f, FontStyle.Regular), Text = body,
                 UseMnemonic = false

@@ -10,7 +10,7 @@ namespace DiskMate {
         public int Radius = 18;
         public Color FillColor = Theme.Surface;
         public Color BorderColor = Theme.Dark ? Color.FromArgb(66, 84, 120) : Color.FromArgb(178, 196, 236);
-        public Color BorderColor2 = Theme.Border; // 非空则边缘用斜向渐变
+        public Color BorderColorEnd = Theme.Border; // 非空则边缘用斜向渐变
         public Color BackdropColor = Theme.Bg;
         public RoundSurface() {
             SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
@@ -23,8 +23,8 @@ namespace DiskMate {
             if (rc.Width < 4 || rc.Height < 4) return;
             Theme.FillRound(g, rc, Radius, FillColor);
             Rectangle inner = new Rectangle(rc.X + 1, rc.Y + 1, rc.Width - 2, rc.Height - 2);
-            if (BorderColor2.IsEmpty) Theme.StrokeRound(g, rc, Radius, BorderColor);
-            else Theme.StrokeRoundGrad(g, rc, Radius, BorderColor, BorderColor2);
+            if (BorderColorEnd.IsEmpty) Theme.StrokeRound(g, rc, Radius, BorderColor);
+            else Theme.StrokeRoundGrad(g, rc, Radius, BorderColor, BorderColorEnd);
             Theme.StrokeRound(g, inner, Math.Max(2, Radius - 1), Color.FromArgb(96, 255, 255, 255));
         }
     }
@@ -150,9 +150,9 @@ namespace DiskMate {
                 int beatPx = 6 + (int)(beat * 4);
                 Rectangle rc = new Rectangle(0, 0, Math.Max(1, Width - 1), Math.Max(1, Height - 1));
                 for (int r = 3; r >= 1; r--) {
-                    int grow2 = r * Theme.P(5);
-                    Rectangle ring = new Rectangle(rc.X - grow2, rc.Y - grow2, rc.Width + grow2 * 2, rc.Height + grow2 * 2);
-                    Theme.FillRound(g, ring, Theme.P(18) + grow2, Color.FromArgb(Math.Max(3, beatPx - r * 2), Accent));
+                    int grow = r * Theme.P(5);
+                    Rectangle ring = new Rectangle(rc.X - grow, rc.Y - grow, rc.Width + grow * 2, rc.Height + grow * 2);
+                    Theme.FillRound(g, ring, Theme.P(18) + grow, Color.FromArgb(Math.Max(3, beatPx - r * 2), Accent));
                 }
                 Theme.FillRound(g, rc, Theme.P(18), Soft);
                 using (GraphicsPath gp = Theme.Round(rc, Theme.P(18)))

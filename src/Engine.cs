@@ -168,7 +168,7 @@ namespace DiskMate
             {
                 var rb = Path.Combine(r, "$Recycle.Bin");
                 if (!Directory.Exists(rb)) continue;
-                var liveBefore = 0L;
+                var liveBytes = 0L;
                 foreach (var sid in SafeDirs(rb))
                 {
                     foreach (var f in SafeFiles(sid))
@@ -177,18 +177,18 @@ namespace DiskMate
                         var len = 0L;
                         try { len = new FileInfo(f).Length; } catch { }
                         if (!File.Exists(MetaOf(f))) { st.OrphanBytes += len; st.OrphanCount++; }
-                        else liveBefore += len;
+                        else liveBytes += len;
                     }
                     foreach (var d in SafeDirs(sid))
                     {
                         if (!IsPayload(d)) continue;
                         var len = DirSize(d);
                         if (!File.Exists(MetaOf(d))) { st.OrphanBytes += len; st.OrphanCount++; }
-                        else liveBefore += len;
+                        else liveBytes += len;
                     }
                 }
-                st.Total += liveBefore;
-                if (liveBefore > 0) st.DriveCount++;
+                st.Total += liveBytes;
+                if (liveBytes > 0) st.DriveCount++;
             }
             return st;
         }

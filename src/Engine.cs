@@ -61,7 +61,7 @@ namespace DiskMate
         public static long DirSize(string path) { return DirSize(path, null); }
 
         /// <summary>实测目录里真正删得掉的字节数，以及被占用的项目数与字节数。</summary>
-        public static FreeStat Measurable(string dir, Func<bool> cancel)
+        public static FreeStat MeasureFree(string dir, Func<bool> cancel)
         {
             var st = new FreeStat();
             MeasureTree(dir, st, cancel);

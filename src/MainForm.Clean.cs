@@ -57,7 +57,7 @@ namespace DiskMate
                     {
                         if (it.Kind == "dir")
                         {
-                            foreach (var t in it.Targets) { try { left += Engine.Measurable(t, null).Free; } catch { } }
+                            foreach (var t in it.Targets) { try { left += Engine.MeasureFree(t, null).Free; } catch { } }
                         }
                         else if (it.Kind == "hiber") left = File.Exists(Path.Combine(Path.GetPathRoot(Environment.SystemDirectory), "hiberfil.sys")) ? it.Size : 0;
                         else if (it.Kind == "recycle") { try { left = Engine.RecycleBinReport().Total; } catch { left = 0; } }

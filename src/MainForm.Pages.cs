@@ -590,7 +590,7 @@ namespace DiskMate
             {
                 if (scanCancel) throw new OperationCanceledException();
                 if (string.IsNullOrEmpty(d) || !Directory.Exists(d)) continue;
-                var fs = Engine.Measurable(d, () => scanCancel);
+                var fs = Engine.MeasureFree(d, () => scanCancel);
                 if (fs.Free <= 0) { blockedBytes += fs.BlockedBytes; blocked += fs.Blocked; continue; }
                 size += fs.Free;
                 blockedBytes += fs.BlockedBytes;

@@ -233,7 +233,7 @@ namespace DiskMate
                 try
                 {
                     var hr = Native.SHEmptyRecycleBin(IntPtr.Zero, r, 0x7u);   // 不弹窗、不出声
-                    if (hr != 0) if (log != null) log.AppendLine("    回收站 " + r + " Shell 返回 0x" + hr.ToString("X8"));
+                    if (hr != 0 && log != null) log.AppendLine("    回收站 " + r + " Shell 返回 0x" + hr.ToString("X8"));
                 }
                 catch (Exception ex) { if (log != null) log.AppendLine("    回收站 " + r + " Shell 失败：" + ex.Message); }
             }

@@ -203,10 +203,10 @@ namespace DiskMate
         }
         protected override void OnPaint(PaintEventArgs e)
         {
-            Graphics G = e.Graphics;
-            G.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-            G.Clear(Parent != null ? Parent.BackColor : Theme.Surface);
-            Logo.Draw(G, new RectangleF(0f, 0f, Width, Height), Theme.P(17));
+            Graphics g = e.Graphics;
+            g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+            g.Clear(Parent != null ? Parent.BackColor : Theme.Surface);
+            Logo.Draw(g, new RectangleF(0f, 0f, Width, Height), Theme.P(17));
         }
     }
 }

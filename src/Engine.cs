@@ -61,7 +61,7 @@ namespace DiskMate
         public static long DirSize(string path) { return DirSize(path, null); }
 
         /// <summary>实测目录里真正删得掉的字节数，以及被占用的项目数与字节数。</summary>
-        public static FreeStat Measurable(string dir, Func<bool> cancel)
+        public static FreeStat MeasureFree(string dir, Func<bool> cancel)
         {
             var st = new FreeStat();
             MeasureTree(dir, st, cancel);
@@ -168,7 +168,7 @@ namespace DiskMate
             {
                 var rb = Path.Combine(r, "$Recycle.Bin");
                 if (!Directory.Exists(rb)) continue;
-                var liveBefore = 0L;
+                var liveBytes = 0L;
                 foreach (var sid in SafeDirs(rb))
                 {
                     foreach (var f in SafeFiles(sid))
@@ -177,18 +177,18 @@ namespace DiskMate
                         var len = 0L;
                         try { len = new FileInfo(f).Length; } catch { }
                         if (!File.Exists(MetaOf(f))) { st.OrphanBytes += len; st.OrphanCount++; }
-                        else liveBefore += len;
+                        else liveBytes += len;
                     }
                     foreach (var d in SafeDirs(sid))
                     {
                         if (!IsPayload(d)) continue;
                         var len = DirSize(d);
                         if (!File.Exists(MetaOf(d))) { st.OrphanBytes += len; st.OrphanCount++; }
-                        else liveBefore += len;
+                        else liveBytes += len;
                     }
                 }
-                st.Total += liveBefore;
-                if (liveBefore > 0) st.DriveCount++;
+                st.Total += liveBytes;
+                if (liveBytes > 0) st.DriveCount++;
             }
             return st;
         }
@@ -233,7 +233,7 @@ namespace DiskMate
                 try
                 {
                     var hr = Native.SHEmptyRecycleBin(IntPtr.Zero, r, 0x7u);   // 不弹窗、不出声
-                    if (hr != 0) if (log != null) log.AppendLine("    回收站 " + r + " Shell 返回 0x" + hr.ToString("X8"));
+                    if (hr != 0 && log != null) log.AppendLine("    回收站 " + r + " Shell 返回 0x" + hr.ToString("X8"));
                 }
                 catch (Exception ex) { if (log != null) log.AppendLine("    回收站 " + r + " Shell 失败：" + ex.Message); }
             }

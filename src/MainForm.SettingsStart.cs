@@ -442,7 +442,7 @@ namespace DiskMate
 
         void StartSwitchView(int state)
         {
-            startView3 = state;
+            startState = state;
             if (startHero != null) startHero.Visible = state == 0;
             if (startStage != null) startStage.Visible = state == 1;
             if (startView != null) startView.Visible = state == 2;

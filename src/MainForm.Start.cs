@@ -21,7 +21,7 @@ namespace DiskMate
         FlatButton btnStartRescan, btnStartAll, btnStartAdd, btnStartEnable, btnStartDisable;
         PcStat startStatAll, startStatOn, startStatOff;
         ScrollPanel startScroll;
-        int startView3, startTick;
+        int startState, startTick;
 
         sealed partial class StartupAddDialog : DialogShell
         {

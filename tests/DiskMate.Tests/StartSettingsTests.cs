@@ -61,7 +61,7 @@ namespace DiskMate.Tests
         {
             form.TestShowPage(7);
             Call("StartScanGo");
-            Assert.True(TestEnv.Pump(() => (int)Get("startView3") == 2));
+            Assert.True(TestEnv.Pump(() => (int)Get("startState") == 2));
         }
 
 

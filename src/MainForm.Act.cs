@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace DiskMate
 {
-    // 系统激活页（page 6）的控件与构建
+    // 系统激活页（第 6 页）的控件与构建
     public partial class MainForm
     {
         Panel pageAct;
